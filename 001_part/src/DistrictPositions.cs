@@ -1,0 +1,15 @@
+using SQLite4Unity3d;
+
+
+/// <summary>
+/// One row per zone holding the district currently reached in it.
+/// </summary>
+public class DistrictPositions
+{
+    [PrimaryKey]
+    public int ZID { get; set; }
+
+    public int CurrentDID { get; set; }
+
+
+}

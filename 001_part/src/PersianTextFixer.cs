@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Reshapes the Text's Persian content once at start; running it again on already fixed text
+/// reshapes it a second time.
+/// </summary>
+public class PersianTextFixer : MonoBehaviour {
+    [ContextMenu("FixText")]
+    void Start () {
+        var old = gameObject.GetComponent<UnityEngine.UI.Text>();
+        old.text = UnityPersianSupport.PersianFixer.FixText(old.text, false);
+    }
+}
