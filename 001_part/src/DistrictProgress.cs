@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SQLite4Unity3d;
+using SQLite;
 
 /// <summary>
 /// Download state and question list for a district, keyed as ZID * 1000 + DID, so ZID 2 and DID 5

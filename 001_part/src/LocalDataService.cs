@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using CleverKid;
-using SQLite4Unity3d;
+using SQLite;
 using UnityEngine;
 using System.Linq;
 
@@ -254,7 +254,7 @@ public static class LocalDataService
         // All rows are cleared before inserting, so districts that no longer have questions
         // disappear from the table.
         _connection.DeleteAll<DistrictProgress>();
-        _connection.InsertOrReplaceAll(districts);
+        _connection.InsertAll(districts, "OR REPLACE");
     }
 
     public static bool DBUpdateProgress(int zid, int did)
@@ -348,7 +348,7 @@ public static class LocalDataService
 
     public static void DBAddQuestions(List<Question> questions)
     {
-        _connection.InsertOrReplaceAll(questions);
+        _connection.InsertAll(questions, "OR REPLACE");
     }
 
     public static List<Zone> DBGetLevelsData()
@@ -481,7 +481,7 @@ public static class LocalDataService
         list.Add(new DistrictPositions() { ZID = 5, CurrentDID = 0 });
         list.Add(new DistrictPositions() { ZID = 6, CurrentDID = 0 });
 
-        _connection.InsertOrReplaceAll(list);
+        _connection.InsertAll(list, "OR REPLACE");
     }
 
     public static void InitialDistrictPassStates()
@@ -506,7 +506,7 @@ public static class LocalDataService
 
         }
 
-        _connection.InsertOrReplaceAll(lista);
+        _connection.InsertAll(lista, "OR REPLACE");
     }
 
     public static int GetZoneDPSCount(int zid)
@@ -518,7 +518,7 @@ public static class LocalDataService
 
     public static void UpdateDistrictPassStates(List<DistrictPassState> dps)
     {
-        _connection.InsertOrReplaceAll(dps);
+        _connection.InsertAll(dps, "OR REPLACE");
         Debug.Log("DistrictPassStates Updated!");
     }
 

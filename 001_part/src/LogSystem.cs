@@ -1,4 +1,4 @@
-using GarlaNia.Shared;
+using static CleverKid.Shared;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -68,13 +68,13 @@ public static class LogSystem
         // With nothing pending, neither the store nor the server is touched.
         if (res.Count > 0)
         {
-            yield return DataService.AddQuestionLog(res);
+            yield return CleverKid.Shared.DataService.AddQuestionLog(res);
             questionLogs.Clear();
-            yield return DataService.GetLogsCount();
-            if (DataService.GetLogsCountResult > 10)
+            yield return CleverKid.Shared.DataService.GetLogsCount();
+            if (CleverKid.Shared.DataService.GetLogsCountResult > 10)
             {
 
-                yield return DataService.SendLogsToServer();
+                yield return CleverKid.Shared.DataService.SendLogsToServer();
 
             }
         }

@@ -1,4 +1,4 @@
-using static GarlaNia.Shared;
+using static CleverKid.Shared;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -183,15 +183,15 @@ public class ParentSceneManager : MonoBehaviour
 
     private IEnumerator Co_SignUp(string childname, string childfamily, bool gndr, int age, DateTime birthdate, string parenttell)
     {
-        yield return DataService.SignUp(childname, childfamily, gndr, age, birthdate, parenttell);
-        var result = (DataService.GetSignUpResult);
+        yield return CleverKid.Shared.DataService.SignUp(childname, childfamily, gndr, age, birthdate, parenttell);
+        var result = (CleverKid.Shared.DataService.GetSignUpResult);
         HideLoadingEffect();
         // A UPID above zero marks a created account. Only then is the user stored and the code
         // page shown.
         if (result != null && result.UPID > 0)
         {//Entered With Success
             UIController.SwitchScreens(UIController.ActivationPage);
-            GarlaNia.Shared.UserData = result;
+            CleverKid.Shared.UserData = result;
 
             //Starting the timer
             timer.StartTimer();
@@ -247,8 +247,8 @@ public class ParentSceneManager : MonoBehaviour
 
     private IEnumerator Co_RequestActivationCode(string tellnumber)
     {
-        yield return DataService.SignIn(tellnumber);
-        var result = (DataService.SignInResult);
+        yield return CleverKid.Shared.DataService.SignIn(tellnumber);
+        var result = (CleverKid.Shared.DataService.SignInResult);
 
         Debug.Log("result Recieved!");
         if (result != null)
@@ -282,7 +282,7 @@ public class ParentSceneManager : MonoBehaviour
             timer.StartTimer();
             // UserData must be set before CheckActivationCode, since Co_CheckActivationCode sends
             // it with the code.
-            GarlaNia.Shared.UserData = result;
+            CleverKid.Shared.UserData = result;
             yield break;
         }
         else
@@ -325,8 +325,8 @@ public class ParentSceneManager : MonoBehaviour
 
     private IEnumerator Co_CheckActivationCode(string input)
     {
-        yield return DataService.ActivateUser(GarlaNia.Shared.UserData, input);
-        var result = (DataService.ActivateUserResult);
+        yield return CleverKid.Shared.DataService.ActivateUser(CleverKid.Shared.UserData, input);
+        var result = (CleverKid.Shared.DataService.ActivateUserResult);
 
         HideLoadingEffect();
 
@@ -364,16 +364,16 @@ public class ParentSceneManager : MonoBehaviour
     IEnumerator CheckSubscriptionStatus()
     {
         // Needs UserData set by a successful sign-in or sign-up, because its UPID is read here.
-        yield return DataService.CheckUserSubscriptionStatus(GarlaNia.Shared.UserData.UPID);
-        var result = DataService.UserSubscriptionResult;
+        yield return CleverKid.Shared.DataService.CheckUserSubscriptionStatus(CleverKid.Shared.UserData.UPID);
+        var result = CleverKid.Shared.DataService.UserSubscriptionResult;
 
 
-        DataService.SyncUserSubVersion();
+        CleverKid.Shared.DataService.SyncUserSubVersion();
 
-        var version = DataService.SyncUserSubVersionResult;
+        var version = CleverKid.Shared.DataService.SyncUserSubVersionResult;
 
         // The zone selection scene is loaded regardless of the subscription result.
-        SceneLoader.Load("SelectZone");
+        CleverKid.Shared.SceneLoader.Load("SelectZone");
         HideLoadingEffect();
     }
     public void RestartTheGame(int delay)

@@ -1,6 +1,6 @@
 using System;
-using GarlaNia;
-using SQLite4Unity3d;
+using CleverKid;
+using SQLite;
 
 
 /// <summary>

@@ -475,13 +475,13 @@ public class SelectZoneUI : UISystem
 
     public void LogOut()
     {
-        if (DataService.LogOut())
+        if (CleverKid.Shared.DataService.LogOut())
         {
             // Login state and account are reset before loading the parent scene so it opens logged
             // out.
             ParentSceneManager.IsLogined = false;
             UserData = new UserAccount();
-            SceneLoader.Load("ParentScene");
+            CleverKid.Shared.SceneLoader.Load("ParentScene");
         }
         else
         {

@@ -38,10 +38,10 @@ public class SplashManager : MonoBehaviour
         yield return Shared.DataService.GetUserAccounts();
         List<UserAccount> accounts = Shared.DataService.GetUserAccountsResult;
 
-        if (Application.internetReachability != NetworkReachability.NotReachable && Application.internetReachability != NetworkReachability.Unknown)
+        if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             yield return CleverKid.Shared.DataService.CheckQuestionTable();
-            // Online start needs a passing question table check and a saved account with UCID
+            // Offline start needs a passing question table check and a saved account with UCID
             // above 0; otherwise the popup is shown.
             if (CleverKid.Shared.DataService.CheckQuestionTableResult && accounts[0].UCID > 0)
             {
@@ -71,20 +71,20 @@ public class SplashManager : MonoBehaviour
             yield return Shared.DataService.GetLevelsData();
             Zones = Shared.DataService.GetLevelsDataResult;
 
-            // Offline, a saved account with UCID above 0 goes straight to zone selection;
+            // Online, a saved account with UCID above 0 goes straight to zone selection;
             // otherwise the parent scene opens.
             if (accounts[0].UCID > 0)
             {
                 AppStart = DateTime.Now.TimeOfDay;
                 UserData = accounts[0];
                 ParentSceneManager.IsLogined = true;
-                SceneLoader.Load("SelectZone");
+                Shared.SceneLoader.Load("SelectZone");
             }
             else
             {
                 AppStart = CurrentDateTime.TimeOfDay;
                 ParentSceneManager.IsLogined = false;
-                SceneLoader.Load("ParentScene");
+                Shared.SceneLoader.Load("ParentScene");
             }
         }
     }

@@ -99,7 +99,7 @@ namespace UnityPersianSupport
             }
         }
 
-        public static string FixText(string input)
+        public static string FixText(string input, bool ignored = false)
         {
             // The lookup tables are built lazily on the first call. The flag is set before the
             // tables are built and is not guarded against concurrent first calls.

@@ -1,0 +1,4 @@
+namespace CleverKid
+{
+    public enum DownloadState { NotDownloaded, Downloading, Downloaded }
+}

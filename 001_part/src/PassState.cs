@@ -1,0 +1,4 @@
+namespace CleverKid
+{
+    public enum PassState { NotPass, Current, Pass }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using UnityEngine;
+
+/// <summary>Test helpers: the server stand-in's question bank as stored rows, and a fresh data folder.</summary>
+static class Bank
+{
+    public static string Root
+    {
+        get
+        {
+            var dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Game.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return dir;
+        }
+    }
+
+    public static string Data => Path.Combine(Root, "stubs", "GameServer", "data");
+
+    /// <summary>Every question of the bank as LocalDataService stores it, sizes measured from the files.</summary>
+    public static List<Question> Questions()
+    {
+        var files = Directory.GetFiles(Path.Combine(Data, "resources"), "*", SearchOption.AllDirectories)
+            .ToDictionary(f => Path.GetFileNameWithoutExtension(f), f => new FileInfo(f).Length);
+        return XDocument.Load(Path.Combine(Data, "questions.xml")).Root.Elements("Q").Select(q =>
+        {
+            var xml = q.Element("Question");
+            var names = xml.DescendantsAndSelf().Attributes().Select(a => a.Value).Where(files.ContainsKey).Distinct();
+            return new Question
+            {
+                QID = (int)q.Attribute("QID"), ZID = (int)q.Attribute("Zone"), DID = (int)q.Attribute("District"),
+                Arrange = (int)q.Attribute("Arrange"), OriginalID = (string)xml.Attribute("QID"), XML = xml.ToString(),
+                ResourcesSize = new XElement("ResourcesSize", names.Select(n => new XElement("File", new XAttribute("name", n), new XAttribute("size", files[n])))).ToString(),
+            };
+        }).ToList();
+    }
+
+    /// <summary>Points the game at a new empty data folder and opens its database there.</summary>
+    public static string FreshData()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")) + "/";
+        Directory.CreateDirectory(dir);
+        Application.persistentDataPath = dir.TrimEnd('/');
+        LocalDataService.Initial();
+        return dir;
+    }
+}
