@@ -27,7 +27,7 @@ public static class LocalDataService
     public static void Initial()
     {
         _fileRootPath = Application.persistentDataPath + "/";
-        _serverURL = "http://203.0.113.10/CleverKidResources/";
+        _serverURL = Environment.GetEnvironmentVariable("GAME_RESOURCES_URL") ?? "http://203.0.113.10/CleverKidResources/";
 
         _connection = new SQLiteConnection(_fileRootPath + "CleverKidDB.db", SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
             

@@ -137,7 +137,7 @@ public class DiscountCode
 
 public static class WebDataService
 {
-    static string serverAddress = "http://203.0.113.10:4433/";
+    static string serverAddress = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://203.0.113.10:4433/";
 
 
 

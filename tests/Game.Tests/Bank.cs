@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -36,6 +37,34 @@ static class Bank
                 ResourcesSize = new XElement("ResourcesSize", names.Select(n => new XElement("File", new XAttribute("name", n), new XAttribute("size", files[n])))).ToString(),
             };
         }).ToList();
+    }
+
+    static GameServer.Server s_Server;
+
+    /// <summary>The server stand-in, started once on a free port, with the game's address settings pointed at it.</summary>
+    public static GameServer.Server Server
+    {
+        get
+        {
+            if (s_Server == null)
+            {
+                s_Server = new GameServer.Server(Data, GameServer.Server.FreePort()) { Log = TextWriter.Null };
+                s_Server.Start();
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", s_Server.BaseUrl);
+                Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", s_Server.BaseUrl + "CleverKidResources/");
+            }
+            return s_Server;
+        }
+    }
+
+    /// <summary>Runs a coroutine to its end on this thread, nested waits included.</summary>
+    public static void Run(IEnumerator routine)
+    {
+        while (routine.MoveNext())
+        {
+            if (routine.Current is IEnumerator nested) Run(nested);
+            else System.Threading.Thread.Sleep(1);
+        }
     }
 
     /// <summary>Points the game at a new empty data folder and opens its database there.</summary>
