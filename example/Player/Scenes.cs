@@ -1,0 +1,13 @@
+// The Player: the scenes it can build, by the names the scripts load.
+using UnityEngine;
+
+namespace Player
+{
+    static class Scenes
+    {
+        public static void Register()
+        {
+            Engine.RegisterScene("Splash", SplashScene.Build);
+        }
+    }
+}

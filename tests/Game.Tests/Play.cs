@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using CleverKid;
+using UnityEngine;
+using Xunit.Sdk;
+
+/// <summary>Test helper: a Player session on a fresh data folder against the server stand-in, driven by typed commands.</summary>
+sealed class Play
+{
+    public readonly Player.Host Host;
+    public readonly StringWriter Log = new StringWriter();
+    public readonly string Data;
+
+    /// <param name="seed">Runs on the data folder before the game starts (the database is open there).</param>
+    public Play(bool offline = false, Action seed = null, string data = null)
+    {
+        var server = Bank.Server;
+        // A new run of the program: the game's static state starts over.
+        foreach (var type in new[] { typeof(Shared), typeof(LogSystem), typeof(ParentSceneManager) })
+            type.TypeInitializer.Invoke(null, null);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+        Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", server.BaseUrl + "CleverKidResources/");
+        Data = data ?? Bank.FreshData();
+        Application.persistentDataPath = Data.TrimEnd('/');
+        LocalDataService.Initial();
+        seed?.Invoke();
+        Host = new Player.Host(Data, offline, TextWriter.Synchronized(Log), realTime: false);
+    }
+
+    /// <summary>A stored, signed-in account (the seeded parent of the server stand-in).</summary>
+    public static void SignedIn() => LocalDataService.AddUser(new UserAccount { UPID = 1, UCID = 1, TellNumber = "09121234567", ChildName = "سارا", FirstTime = false });
+
+    public string Do(string command) => Host.Command(command);
+    public string Show(string path = null) => Host.Show(path);
+    public string Scene => Engine.CurrentScene;
+
+    /// <summary>Whether the object at the path is on the screen with this text in its line of show.</summary>
+    public bool Sees(string path, string text = "")
+    {
+        try
+        {
+            var go = Player.Host.Find(path);
+            return go.activeInHierarchy && Host.Show(path).Split('\n')[0].Contains(text);
+        }
+        catch (ArgumentException) { return false; }
+    }
+
+    /// <summary>Lets the game run until the condition holds; fails with the screen after seconds of game time.</summary>
+    public void Until(Func<bool> condition, float seconds = 60)
+    {
+        for (int i = 0; i < seconds * 60; i++)
+        {
+            if (condition()) return;
+            Host.Frame();
+        }
+        throw new XunitException("timed out; screen:\n" + Show() + "\nlog:\n" + Log);
+    }
+}
