@@ -17,8 +17,9 @@ sealed class Play
     {
         var server = Bank.Server;
         // A new run of the program: the game's static state starts over.
-        foreach (var type in new[] { typeof(Shared), typeof(LogSystem), typeof(ParentSceneManager) })
-            type.TypeInitializer.Invoke(null, null);
+        typeof(Shared).TypeInitializer.Invoke(null, null);
+        typeof(LogSystem).TypeInitializer.Invoke(null, null);
+        ParentSceneManager.IsLogined = false;
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
         Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", server.BaseUrl + "CleverKidResources/");
         Data = data ?? Bank.FreshData();
