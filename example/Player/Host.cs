@@ -27,6 +27,7 @@ namespace Player
         readonly Stopwatch clock = Stopwatch.StartNew();
         double nextFrameAt;
         static Host current;
+        bool paused, quitRequested;
 
         public bool HasQuit { get; private set; }
 
@@ -56,11 +57,13 @@ namespace Player
             Engine.LoadScene("Splash");
         }
 
-        static void Quitting() => current.Quit();
+        static void Quitting() => current.quitRequested = true;
 
+        /// <summary>One frame of the game; none while the app is in the background.</summary>
         public void Frame()
         {
-            Engine.Step(FrameTime);
+            if (!paused) Engine.Step(FrameTime);
+            if (quitRequested) Quit();
             if (realTime)
             {
                 nextFrameAt = Math.Max(nextFrameAt + FrameTime * 1000, clock.Elapsed.TotalMilliseconds - 100);
@@ -94,8 +97,8 @@ namespace Player
                     case "release": Release(); return "";
                     case "key": return Key(arg);
                     case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); return "";
-                    case "pause": Engine.SendApplicationEvent("OnApplicationFocus", false); Engine.SendApplicationEvent("OnApplicationPause", true); Frame(); return "";
-                    case "resume": Engine.SendApplicationEvent("OnApplicationPause", false); Engine.SendApplicationEvent("OnApplicationFocus", true); Frame(); return "";
+                    case "pause": Engine.SendApplicationEvent("OnApplicationFocus", false); Engine.SendApplicationEvent("OnApplicationPause", true); paused = true; return "";
+                    case "resume": paused = false; Engine.SendApplicationEvent("OnApplicationPause", false); Engine.SendApplicationEvent("OnApplicationFocus", true); Frame(); return "";
                     case "quit": Quit(); return "";
                     default: return "unknown command: " + parts[0] + "\n";
                 }
