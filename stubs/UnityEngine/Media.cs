@@ -112,15 +112,19 @@ namespace UnityEngine
     }
 
     /// <summary>Keeps its parameters and set triggers. Animation events are stood for by clip events the
-    /// host attaches: a method sent to the object some time after a trigger is set (which then consumes it).</summary>
+    /// host attaches: a method sent to the object some time after a trigger is set (which then consumes it);
+    /// with no method, the clip just ends then. A transition the host attaches takes a trigger at once
+    /// into a state (consuming it), as a transition from any state does.</summary>
     public class Animator : Behaviour
     {
         [Serializable] public class Parameter { public string name; public float value; public bool isTrigger; }
         [Serializable] public class ClipEvent { public string trigger; public float delay; public string method; }
         [Serializable] public class StateBehaviour { public string state; public StateMachineBehaviour behaviour; }
+        [Serializable] public class Transition { public string trigger; public string state; }
 
         [SerializeField] List<Parameter> m_Parameters = new List<Parameter>();
         [SerializeField] List<ClipEvent> m_ClipEvents = new List<ClipEvent>();
+        [SerializeField] List<Transition> m_Transitions = new List<Transition>();
         [SerializeField] List<StateBehaviour> m_Behaviours = new List<StateBehaviour>();
         [SerializeField] string m_State = "";
         [NonSerialized] readonly List<KeyValuePair<float, ClipEvent>> m_Pending = new List<KeyValuePair<float, ClipEvent>>();
@@ -131,6 +135,7 @@ namespace UnityEngine
         public void AddClipEvent(string trigger, float delay, string method) => m_ClipEvents.Add(new ClipEvent { trigger = trigger, delay = delay, method = method });
         /// <summary>Attaches a state behaviour to a state ("" for every state).</summary>
         public void AddBehaviour(string state, StateMachineBehaviour behaviour) => m_Behaviours.Add(new StateBehaviour { state = state, behaviour = behaviour });
+        public void AddTransition(string trigger, string state) => m_Transitions.Add(new Transition { trigger = trigger, state = state });
 
         Parameter Param(string name, bool create)
         {
@@ -145,6 +150,8 @@ namespace UnityEngine
             p.isTrigger = true; p.value = 1;
             foreach (var e in m_ClipEvents.Where(e => e.trigger == name))
                 m_Pending.Add(new KeyValuePair<float, ClipEvent>(Time.time + e.delay, e));
+            var to = m_Transitions.FirstOrDefault(t => t.trigger == name);
+            if (to != null) { p.value = 0; Play(to.state); }
         }
         public void ResetTrigger(string name) { var p = Param(name, false); if (p != null && p.isTrigger) p.value = 0; }
         public void SetBool(string name, bool value) => Param(name, true).value = value ? 1 : 0;
@@ -169,7 +176,7 @@ namespace UnityEngine
             {
                 m_Pending.Remove(due);
                 ResetTrigger(due.Value.trigger);
-                gameObject.SendMessage(due.Value.method);
+                if (due.Value.method != null) gameObject.SendMessage(due.Value.method);
             }
         }
     }
