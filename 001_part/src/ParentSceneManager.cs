@@ -228,6 +228,7 @@ public class ParentSceneManager : MonoBehaviour
         if (!CheckEmptyInput(tellNumber))
         {
             InvalidPhoneNumberDialog.transform.Find("Text").GetComponent<Text>().text = PersianFixer.FixText("لطفا شماره تلفن خود را وارد کنید", false);
+            InvalidPhoneNumberDialog.SetTrigger("Start");
             return;
         }
         else if (tellNumber.Length < 11 || !Regex.IsMatch(tellNumber, "09\\d{9}"))
