@@ -38,11 +38,12 @@ public class Timer
     }
 
     /// <summary>
-    /// For example 75.4 seconds in MM_SS gives "01:15".
+    /// Whole seconds rounded up, as a countdown shows them: 75.4 seconds in MM_SS gives "01:16", and
+    /// "00:00" only once no time is left.
     /// </summary>
     public string GetFormattedTime(float seconds, FormatMode mode)
     {
-        int whole = (int)seconds;
+        int whole = Mathf.CeilToInt(seconds);
         return string.Format("{0:00}:{1:00}", whole / 60, whole % 60);
     }
 }
