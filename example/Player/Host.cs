@@ -165,7 +165,9 @@ namespace Player
             var go = Find(path);
             if (!go.activeInHierarchy) throw new ArgumentException(path + " is not on the screen");
             if (!(go.transform is RectTransform rt)) throw new ArgumentException(path + " is not a screen object");
-            return ScreenRect(rt).center;
+            var at = ScreenRect(rt).center;
+            if (at.x < 0 || at.y < 0 || at.x >= Screen.width || at.y >= Screen.height) throw new ArgumentException(path + " is off the screen");
+            return at;
         }
 
         static Vector2 Point(string arg)
