@@ -56,7 +56,6 @@ public class SelectDistrictManager : MonoBehaviour
         // SetMapActive must run before SetMapData, because SetMapData indexes
         // DistrictPlaceHolders, which SetMapActive fills and sorts.
         SetMapActive();
-        SetMapData();
 
         Vector2 temp = Content.sizeDelta;
         // Content width is matched to the active map so the scroll range covers the whole map.
@@ -140,6 +139,7 @@ public class SelectDistrictManager : MonoBehaviour
                 }
                 break;
         }
+        SetMapData();
 
         // On a first visit only the chosen character's timeline is shown; otherwise all timelines
         // are hidden and only the chosen character is shown.
