@@ -10,6 +10,7 @@ sealed class Play
 {
     public readonly Player.Host Host;
     public readonly StringWriter Log = new StringWriter();
+    readonly TextWriter writer;
     public readonly string Data;
 
     /// <param name="seed">Runs on the data folder before the game starts (the database is open there).</param>
@@ -26,11 +27,15 @@ sealed class Play
         Application.persistentDataPath = Data.TrimEnd('/');
         LocalDataService.Initial();
         seed?.Invoke();
-        Host = new Player.Host(Data, offline, TextWriter.Synchronized(Log), realTime: false);
+        writer = TextWriter.Synchronized(Log);
+        Host = new Player.Host(Data, offline, writer, realTime: false);
     }
 
     /// <summary>A stored, signed-in account (the seeded parent of the server stand-in).</summary>
     public static void SignedIn() => LocalDataService.AddUser(new UserAccount { UPID = 1, UCID = 1, TellNumber = "09121234567", ChildName = "سارا", FirstTime = false });
+
+    /// <summary>What the game has printed so far; read under the lock its worker threads write with.</summary>
+    public string Printed { get { lock (writer) return Log.ToString(); } }
 
     public string Do(string command) => Host.Command(command);
     public string Show(string path = null) => Host.Show(path);
@@ -55,6 +60,6 @@ sealed class Play
             if (condition()) return;
             Host.Frame();
         }
-        throw new XunitException("timed out; screen:\n" + Show() + "\nlog:\n" + Log);
+        throw new XunitException("timed out; screen:\n" + Show() + "\nlog:\n" + Printed);
     }
 }
