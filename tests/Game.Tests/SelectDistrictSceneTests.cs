@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CleverKid;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J14–J16 through the Player's SelectDistrict scene, zone 0 (districts 0–3), reached as the zone tap does.</summary>
+public class SelectDistrictSceneTests
+{
+    static string Place(int did) => "Canvas/ScrollView/Content/Map0/Districts/PlaceHolder (" + did + ")";
+    const string Holder = "Canvas/ScrollView/Content/ZeydHolder";
+
+    static int Count(Play p, string line) => p.Printed.Split('\n').Count(l => l.Contains(line));
+
+    /// <summary>A signed-in start; once the Splash has updated the questions, the map of zone 0 opens.</summary>
+    static Play Start()
+    {
+        var p = new Play(seed: Play.SignedIn);
+        p.Until(() => Count(p, "Scene 'SelectZone' is not built") == 1);
+        return p;
+    }
+
+    static void OpenMap(Play p, int zone = 0)
+    {
+        var old = Shared.selectDistrictManager;
+        Shared.SelectedZoneID = zone;
+        Shared.SceneLoader.Load("SelectDistrict");
+        p.Until(() => Shared.selectDistrictManager != old);
+    }
+
+    /// <summary>The district's files lie in the data folder, as an earlier download left them.</summary>
+    static void Downloaded(int did)
+    {
+        var files = Directory.GetFiles(Path.Combine(Bank.Data, "resources"), "*", SearchOption.AllDirectories);
+        foreach (var q in LocalDataService.DBGetQuestionsByDistrict(0, did))
+            foreach (var name in QuestionBase.ParseResourcesSizeXML(q.ResourcesSize).Keys)
+                File.Copy(files.First(f => Path.GetFileNameWithoutExtension(f) == name), LocalDataService.GetFilePath(name), true);
+        LocalDataService.DBUpdateProgress(0, did);
+    }
+
+    [Fact]
+    public void MapShowsTheDistrictStatesTheFirstVisitIntroAndGoesBack()
+    {
+        var p = Start();
+        OpenMap(p);
+        Assert.True(p.Sees("ZeydTimeline", "timeline=zeydDistrictTimeline playing"));
+        Assert.False(p.Sees(Holder + "/Zeyd"));
+        Assert.Equal("", p.Do("click Canvas/Back"));
+        p.Until(() => Count(p, "Scene 'SelectZone' is not built") == 2);
+
+        for (int d = 0; d < 3; d++) Downloaded(d);
+        LocalDataService.DBSetDistrictPass(0, 0);
+        OpenMap(p);
+        Assert.True(p.Sees(Place(0), "image=pass"));
+        Assert.True(p.Sees(Place(1), "image=current"));
+        Assert.True(p.Sees(Place(2), "image=notPass"));
+        Assert.True(p.Sees(Place(2) + "/IndexUI", "text=\"3\""));
+        Assert.True(p.Sees(Place(3), "image=notDownloaded"));
+        // The map scrolls the current district to the middle; the character stands above it.
+        Assert.True(p.Sees(Place(1), "(960,590 "));
+        Assert.True(p.Sees(Holder, "(960,690 "));
+        Assert.True(p.Sees(Holder + "/Zeyd"));
+        Assert.False(p.Sees("ZeydTimeline"));
+    }
+
+    [Fact]
+    public void EachZonesCharacterStandsAtItsCurrentDistrict()
+    {
+        var p = Start();
+        LocalDataService.UpdateDistrictPassStates(new List<DistrictPassState> { new DistrictPassState(1, 0, true) });
+        OpenMap(p, zone: 1);
+        Assert.True(p.Sees("Canvas/ScrollView/Content/Map1/Districts/PlaceHolder (0)", "(960,390 "));
+        Assert.True(p.Sees("Canvas/ScrollView/Content/Gorz02Holder/Gorz02", "(960,490 "));
+    }
+
+    [Fact]
+    public void TapDownloadsTheDistrictWithProgressThenShowsItDownloaded()
+    {
+        var p = Start();
+        OpenMap(p);
+        Assert.Equal("", p.Do("click " + Place(0)));
+        float midway = 0;
+        p.Until(() =>
+        {
+            var bar = Player.Host.Find(Place(0)).GetComponentsInChildren<UnityEngine.UI.Slider>().FirstOrDefault();
+            if (bar != null && bar.value > 0.1f && bar.value < 0.9f) midway = bar.value;
+            return p.Sees(Place(0), "image=current");
+        });
+        Assert.True(midway > 0, "the bar never stood between the ends");
+        Assert.False(p.Sees(Place(0) + "/LoadingBar(Clone)"));
+        var expected = Bank.Questions().Where(q => q.ZID == 0 && q.DID == 0)
+            .SelectMany(q => QuestionBase.ParseResourcesSizeXML(q.ResourcesSize)).ToList();
+        Assert.Equal(18, expected.Select(f => f.Key).Distinct().Count());
+        foreach (var f in expected) Assert.Equal(f.Value, new FileInfo(LocalDataService.GetFilePath(f.Key)).Length);
+    }
+
+    [Fact]
+    public void FailedDownloadReturnsTheDistrictToNotDownloaded()
+    {
+        var p = Start();
+        OpenMap(p);
+        Bank.Server.Stop();
+        try
+        {
+            Assert.Equal("", p.Do("click " + Place(0)));
+            p.Until(() => p.Printed.Contains("Download failed") && !p.Sees(Place(0) + "/LoadingBar(Clone)"));
+            Assert.True(p.Sees(Place(0), "image=notDownloaded"));
+        }
+        finally { Bank.Server.Start(); }
+        // Not downloaded again, so a tap downloads it.
+        Assert.Equal("", p.Do("click " + Place(0)));
+        p.Until(() => p.Sees(Place(0), "image=current"));
+    }
+
+    [Fact]
+    public void DownloadedDistrictWalksOrJumpsTheCharacterThereAndOpensShowQuestion()
+    {
+        var p = Start();
+        for (int d = 0; d < 4; d++) Downloaded(d);
+        OpenMap(p);
+        var start = Player.Host.Find(Holder).transform.position;
+        Assert.Equal("", p.Do("click " + Place(2)));
+        p.Until(() => p.Printed.Contains("SelectedDistrictID2"));
+        Assert.Equal(start, Player.Host.Find(Holder).transform.position);
+        p.Until(() => Count(p, "Scene 'ShowQuestion' is not built") == 1);
+        Assert.Equal(2, Shared.SelectedDistrictID);
+        Assert.True(p.Sees(Holder, "(1560,490 "));
+
+        // Three districts from the current one: the character is put there at once.
+        OpenMap(p);
+        Assert.Equal("", p.Do("click " + Place(3)));
+        p.Until(() => p.Printed.Contains("SelectedDistrictID3"));
+        Assert.True(p.Sees(Holder, "(1860,690 "));
+        p.Until(() => Count(p, "Scene 'ShowQuestion' is not built") == 2);
+        Assert.Equal(3, Shared.SelectedDistrictID);
+    }
+}
