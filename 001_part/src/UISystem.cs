@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Shows one screen at a time and keeps the way back. Switching closes every registered screen and
-/// the current one, registered or not, then opens the new one.
+/// the current one, registered or not, then opens the new one; switching to a screen on the way
+/// back goes back to it.
 /// </summary>
 public class UISystem : MonoBehaviour
 {
@@ -13,7 +14,12 @@ public class UISystem : MonoBehaviour
 
     public void SwitchScreens(UIScreen screen)
     {
-        if (currentScreen != null && currentScreen != screen && !screen.OverridePrevScreen)
+        if (history.Contains(screen))
+        {
+            // A screen on the way back is returned to: the screens opened after it are dropped.
+            while (history.Pop() != screen) { }
+        }
+        else if (currentScreen != null && currentScreen != screen && !screen.OverridePrevScreen)
         {
             history.Push(currentScreen);
         }
