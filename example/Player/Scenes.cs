@@ -10,6 +10,7 @@ namespace Player
             Engine.RegisterScene("Splash", SplashScene.Build);
             Engine.RegisterScene("ParentScene", ParentScene.Build);
             Engine.RegisterScene("SelectDistrict", SelectDistrictScene.Build);
+            Engine.RegisterScene("SelectZone", SelectZoneScene.Build);
         }
     }
 }
