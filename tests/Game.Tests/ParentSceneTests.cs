@@ -145,7 +145,7 @@ public class ParentSceneTests
         p.Until(() => p.Sees("Canvas/LoginPopup"));
         Assert.Equal(Known, LocalDataService.GetUser().Single().TellNumber);
         p.Do("click Canvas/LoginPopup/Continue");
-        p.Until(() => p.Log.ToString().Contains("Scene 'SelectZone' is not built in this Player."));
+        p.Until(() => p.Scene == "SelectZone");
     }
 
     [Fact]

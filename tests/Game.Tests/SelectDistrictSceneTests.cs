@@ -13,19 +13,26 @@ public class SelectDistrictSceneTests
 
     static int Count(Play p, string line) => p.Printed.Split('\n').Count(l => l.Contains(line));
 
-    /// <summary>A signed-in start; once the Splash has updated the questions, the map of zone 0 opens.</summary>
+    const string ZoneImage = "Canvas/SelectZonePage/PageSwiper/Zone0/Image";
+
+    /// <summary>A signed-in start: the Splash updates the questions and opens SelectZone.</summary>
     static Play Start()
     {
         var p = new Play(seed: Play.SignedIn);
-        p.Until(() => Count(p, "Scene 'SelectZone' is not built") == 1);
+        p.Until(() => p.Scene == "SelectZone" && p.Sees(ZoneImage));
         return p;
     }
 
+    /// <summary>Opens a zone's map: zone 0 by its tap on SelectZone, else as the zone tap does.</summary>
     static void OpenMap(Play p, int zone = 0)
     {
         var old = Shared.selectDistrictManager;
-        Shared.SelectedZoneID = zone;
-        Shared.SceneLoader.Load("SelectDistrict");
+        if (zone == 0 && p.Scene == "SelectZone") p.Do("click " + ZoneImage);
+        else
+        {
+            Shared.SelectedZoneID = zone;
+            Shared.SceneLoader.Load("SelectDistrict");
+        }
         p.Until(() => Shared.selectDistrictManager != old);
     }
 
@@ -47,7 +54,7 @@ public class SelectDistrictSceneTests
         Assert.True(p.Sees("ZeydTimeline", "timeline=zeydDistrictTimeline playing"));
         Assert.False(p.Sees(Holder + "/Zeyd"));
         Assert.Equal("", p.Do("click Canvas/Back"));
-        p.Until(() => Count(p, "Scene 'SelectZone' is not built") == 2);
+        p.Until(() => p.Scene == "SelectZone" && p.Sees(ZoneImage));
 
         for (int d = 0; d < 3; d++) Downloaded(d);
         LocalDataService.DBSetDistrictPass(0, 0);
