@@ -189,10 +189,10 @@ namespace Player
         {
             var at = Centre(path);
             var hit = UnityEngine.EventSystems.EventSystem.Hit(at);
+            var target = Find(path);
             Press(at);
             Release();
-            var target = Find(path);
-            if (hit == null) return "nothing to tap at " + at + "\n";
+            if (ReferenceEquals(hit, null)) return "nothing to tap at " + at + "\n";
             return hit == target || hit.transform.IsChildOf(target.transform) ? "" : "tapped " + PathOf(hit) + " (it covers " + path + ")\n";
         }
 
