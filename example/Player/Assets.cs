@@ -14,6 +14,7 @@ namespace Player
         {
             Mixers.Clear();
             Mixers.Add(Music = new AudioMixer { name = "Music" });
+            ShowQuestionScene.Prefabs();
         }
 
         /// <summary>A blank picture of a size in pixels.</summary>

@@ -8,6 +8,7 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("Splash", SplashScene.Build);
+            Engine.RegisterScene("ShowQuestion", ShowQuestionScene.Build);
         }
     }
 }

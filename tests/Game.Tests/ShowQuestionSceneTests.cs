@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CleverKid;
+using UnityEngine;
+using Xunit;
+
+public class ShowQuestionSceneTests
+{
+    /// <summary>A signed-in player whose district's files are downloaded, opened as SelectDistrict opens it.
+    /// With a question id, that bank question alone makes up the zone's last district, 4.</summary>
+    static Play Open(int zid, int did, string only = null, Action seed = null)
+    {
+        var p = new Play(seed: () =>
+        {
+            Play.SignedIn();
+            var from = Path.Combine(Bank.Data, "resources");
+            foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var to = Application.persistentDataPath + f.Substring(from.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            if (only != null)
+            {
+                var q = Bank.Questions().First(x => x.OriginalID == only);
+                q.QID += 1000; q.DID = 4; q.Arrange = 1;
+                LocalDataService.DBAddQuestions(new List<Question> { q });
+            }
+            seed?.Invoke();
+        });
+        p.Until(() => p.Sees("SceneTransition/Loader", "End!"));
+        Assert.True(LocalDataService.DBUpdateProgress(zid, did));
+        Shared.SelectedZoneID = zid;
+        Shared.SelectedDistrictID = did;
+        Shared.LastDistrictIndex = Shared.Zones[zid].Districts.Count - 1;
+        Shared.SceneLoader.Load("ShowQuestion");
+        p.Until(() => p.Scene == "ShowQuestion");
+        return p;
+    }
+
+    /// <summary>Taps each object under the Canvas once it is up and the guide is silent (no guard).</summary>
+    static void Tap(Play p, params string[] paths)
+    {
+        foreach (var path in paths)
+        {
+            p.Until(() => p.Sees("Canvas/" + path));
+            p.Do("wait 0.1");
+            p.Until(() => !p.Sees("Canvas/Gaurd"));
+            Assert.Equal("", p.Do("click Canvas/" + path));
+        }
+    }
+
+    /// <summary>Waits for the solved question's stored answer log.</summary>
+    static void Stored(Play p, string qid, int fails) =>
+        p.Until(() => LocalDataService.GetQuestionLogs().Any(l => l.OrginalQID == qid && l.Fails == fails && l.FinishedSuccessfully == 1));
+
+    [Fact]
+    public void InfoPageButtonMovesOnAndTheLastDistrictEndsOnTheMap()
+    {
+        var p = Open(0, 4, "100Z01");
+        Tap(p, "QuestionManager/TypeZManager/typeZElement/Button");
+        p.Until(() => LocalDataService.DBGetDistrictState(0, 4, -1) == PassState.Pass && p.Sees("SceneTransition/Loader", "End!"));
+        Assert.Equal(4, Shared.SelectedDistrictID);
+        Assert.Empty(LocalDataService.GetQuestionLogs());
+    }
+
+    [Fact]
+    public void TypeATapAllAnswers()
+    {
+        var p = Open(0, 4, "100A01");
+        Tap(p, "QuestionManager/TypeAManager/typeAElement[1]", "QuestionManager/TypeAManager/typeAElement[0]", "QuestionManager/TypeAManager/typeAElement[2]");
+        Stored(p, "100A01", 1);
+    }
+
+    [Fact]
+    public void TypeCTapInOrder()
+    {
+        var p = Open(0, 4, "100C01");
+        Tap(p, "QuestionManager/TypeCManager/typeCElement[1]", "QuestionManager/TypeCManager/typeCElement[0]",
+            "QuestionManager/TypeCManager/typeCElement[1]", "QuestionManager/TypeCManager/typeCElement[2]");
+        Stored(p, "100C01", 1);
+    }
+
+    [Fact]
+    public void TypeFTurnTilesToTheirTrueState()
+    {
+        var p = Open(0, 4, "100F01");
+        Tap(p, "QuestionManager/TypeFManager/typeFElement[0]", "QuestionManager/TypeFManager/typeFElement[1]", "QuestionManager/TypeFManager/typeFElement[1]");
+        Stored(p, "100F01", 0);
+    }
+
+    [Fact]
+    public void TypeHSwapTilesIntoPlace()
+    {
+        var p = Open(0, 4, "101H01");
+        Tap(p, "QuestionManager/TypeHManager/typeHElement[0]");
+        Assert.True(p.Sees("Canvas/QuestionManager/TypeHManager/typeHElement[0]", "outline"));
+        Tap(p, "QuestionManager/TypeHManager/typeHElement[1]");
+        Assert.True(p.Sees("Canvas/QuestionManager/TypeHManager/typeHElement[0]", "(960,540"));
+        Stored(p, "101H01", 0);
+    }
+
+    [Fact]
+    public void TypeLTapTheAskedNumberOfPictures()
+    {
+        var p = Open(0, 4, "102L01");
+        Tap(p, "QuestionManager/TypeLManager/typeAElement[3]", "QuestionManager/TypeLManager/typeAElement[0]");
+        Stored(p, "102L01", 0);
+    }
+
+    [Fact]
+    public void TypeOTypeTheNumberOnTheKeypad()
+    {
+        var p = Open(0, 4, "102O01");
+        Tap(p, "QuestionManager/TypeOManager/Keyboard/5", "QuestionManager/TypeOManager/Keyboard/Confirm", "QuestionManager/TypeOManager/Keyboard/3");
+        Assert.True(p.Sees("Canvas/QuestionManager/TypeOManager/InputObject/Text", "text=\"\u0663\""));
+        Tap(p, "QuestionManager/TypeOManager/Keyboard/Confirm");
+        Stored(p, "102O01", 1);
+    }
+
+    [Fact]
+    public void TypeQTapTheRightPictures()
+    {
+        var p = Open(0, 4, "103Q01");
+        Tap(p, "QuestionManager/TypeQManager/typeQElement[1]", "QuestionManager/TypeQManager/typeQElement[0]", "QuestionManager/TypeQManager/typeQElement[2]");
+        Stored(p, "103Q01", 1);
+    }
+
+    [Fact]
+    public void ADistrictPlayedToItsEndIsPassedAndTheNextOneFetchedMeanwhileOpens()
+    {
+        // District 1 lacks a voice until the game fetches it.
+        var p = Open(0, 0, seed: () => File.Delete(LocalDataService.GetFilePath("GS20Q05")));
+        Tap(p, "QuestionManager/TypeZManager/typeZElement/Button");
+        Tap(p, "QuestionManager/TypeAManager/typeAElement[0]", "QuestionManager/TypeAManager/typeAElement[2]");
+        Assert.True(p.Sees("Canvas/WinPopUp", "FadeIn"));
+        Tap(p, "WinPopUp/Next");
+        Tap(p, "QuestionManager/TypeCManager/typeCElement[0]", "QuestionManager/TypeCManager/typeCElement[1]", "QuestionManager/TypeCManager/typeCElement[2]", "WinPopUp/Next");
+        Tap(p, "QuestionManager/TypeFManager/typeFElement[0]", "QuestionManager/TypeFManager/typeFElement[1]", "QuestionManager/TypeFManager/typeFElement[1]");
+        p.Until(() => Shared.SelectedDistrictID == 1 && !p.Sees("Canvas/QuestionManager/TypeFManager"));
+        Assert.Equal(PassState.Pass, LocalDataService.DBGetDistrictState(0, 0, -1));
+        Assert.Equal(3, LocalDataService.GetQuestionLogs().Count);
+    }
+
+    [Fact]
+    public void LogsAreStoredOnPauseAndSentOnceMoreThanTen()
+    {
+        // Ten stored logs of questions the server does not know: it leaves them unsaved.
+        var p = Open(0, 0, seed: () => LocalDataService.AddQuestionsLog(Enumerable.Range(1, 10).Select(i => new QuestionLogs { QID = i }).ToList()));
+        Tap(p, "QuestionManager/TypeZManager/typeZElement/Button");
+        Tap(p, "QuestionManager/TypeAManager/typeAElement[1]", "QuestionManager/TypeAManager/typeAElement[0]", "QuestionManager/TypeAManager/typeAElement[2]");
+        p.Do("pause");
+        p.Do("resume");
+        p.Until(() => Bank.Server.AnswerLogs.Any(l => l.OrginalQID == "100A01" && l.FailNumber == 1));
+        p.Until(() => LocalDataService.GetQuestionLogs().Select(l => l.QID).SequenceEqual(Enumerable.Range(1, 10)));
+    }
+}
