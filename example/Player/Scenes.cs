@@ -11,6 +11,7 @@ namespace Player
             Engine.RegisterScene("ParentScene", ParentScene.Build);
             Engine.RegisterScene("SelectDistrict", SelectDistrictScene.Build);
             Engine.RegisterScene("SelectZone", SelectZoneScene.Build);
+            Engine.RegisterScene("ShowQuestion", ShowQuestionScene.Build);
         }
     }
 }
