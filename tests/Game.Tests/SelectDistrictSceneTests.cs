@@ -130,16 +130,17 @@ public class SelectDistrictSceneTests
         Assert.Equal("", p.Do("click " + Place(2)));
         p.Until(() => p.Printed.Contains("SelectedDistrictID2"));
         Assert.Equal(start, Player.Host.Find(Holder).transform.position);
-        p.Until(() => Count(p, "Scene 'ShowQuestion' is not built") == 1);
-        Assert.Equal(2, Shared.SelectedDistrictID);
+        p.Until(() => !Shared.CharacterIsMoving);
         Assert.True(p.Sees(Holder, "(1560,490 "));
+        p.Until(() => p.Scene == "ShowQuestion");
+        Assert.Equal(2, Shared.SelectedDistrictID);
 
         // Three districts from the current one: the character is put there at once.
         OpenMap(p);
         Assert.Equal("", p.Do("click " + Place(3)));
         p.Until(() => p.Printed.Contains("SelectedDistrictID3"));
         Assert.True(p.Sees(Holder, "(1860,690 "));
-        p.Until(() => Count(p, "Scene 'ShowQuestion' is not built") == 2);
+        p.Until(() => p.Scene == "ShowQuestion");
         Assert.Equal(3, Shared.SelectedDistrictID);
     }
 }
