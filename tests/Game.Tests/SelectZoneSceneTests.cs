@@ -16,7 +16,7 @@ public class SelectZoneSceneTests
         return p;
     }
 
-    static bool Left(Play p, string scene) => p.Scene == scene || p.Log.ToString().Contains("Scene '" + scene + "' is not built");
+    static bool Left(Play p, string scene) => p.Scene == scene;
 
     /// <summary>Opens the parent question and answers it as a parent would, one sum after another.</summary>
     static void OpenSettings(Play p)
