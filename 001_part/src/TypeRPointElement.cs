@@ -33,8 +33,8 @@ public class TypeRPointElement : MonoBehaviour
         switch (newState)
         {
             case PointState.deactive:
-                // Deactive does not hide the object. Points are hidden only because their path
-                // object is inactive.
+                // Points sit under PointsObject, not under their path, so they are hidden here.
+                gameObject.SetActive(false);
                 IsPassed = false;
                 GetComponent<Image>().color = Color.white;
                 break;
