@@ -3,6 +3,7 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
 
 namespace Player
 {
@@ -64,23 +65,54 @@ namespace Player
 
             // The keypad question: digit, Clear and Confirm keys, and the box showing the typed number.
             Engine.Prefab("QuestionTypes/TypeO/TypeOElementObject", () => Player.Build.Node("TypeOElementObject", null, 0, 0, 100, 100, typeof(Image), typeof(TypeOElement)));
-            Engine.Prefab("QuestionTypes/TypeO/TypeOManager", () =>
+            Manager<TypeOManager>("O", (m, t) =>
             {
-                var go = Player.Build.Node("TypeOManager", null, 0, 0, Screen.width, Screen.height, typeof(TypeOManager));
-                var m = go.GetComponent<TypeOManager>();
-                m.Keyboard = Player.Build.Node("Keyboard", go.transform, 0, -300, 1700, 120);
+                m.Keyboard = Player.Build.Node("Keyboard", t, 0, -300, 1700, 120);
                 var keys = new[] { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "Clear", "Confirm" };
                 for (int i = 0; i < keys.Length; i++) Player.Build.Button(keys[i], m.Keyboard.transform, -770 + 140 * i, 0, 120, 120).Calls(m, "Input_Key", keys[i]);
-                m.InputObject = Player.Build.Image("InputObject", go.transform, 0, 0, 100, 100).gameObject;
+                m.InputObject = Player.Build.Image("InputObject", t, 0, 0, 100, 100).gameObject;
                 m.InputTextObject = Player.Build.Label("Text", m.InputObject.transform, 0, 0, 300, 150, "", false);
+            });
+
+            // The drag and trace question types.
+            Question<TypeBManager, TypeBElement>("B", typeof(Animator));
+            // The line drawn between a matched pair: its pivot sits at its left end, where it starts.
+            Engine.Prefab("QuestionTypes/TypeB/Line", () =>
+            {
+                var go = Player.Build.Node("Line", null, 0, 0, 0, 10, typeof(Image), typeof(Line));
+                ((RectTransform)go.transform).pivot = new Vector2(0, 0.5f);
                 return go;
             });
+            Question<TypeIManager, TypeIElement>("I", typeof(AudioSource), typeof(Animator));
+            Trace<TypeGManager, TypeGPathElement, TypeGPointElement, TypeGFinishedElement>("G", (m, o) => { m.LineObject = o[0]; m.PathesObject = o[1]; m.PointsObject = o[2]; m.FinishedObject = o[3]; m.SymbolObject = o[4]; });
+            Trace<TypeRManager, TypeRPathElement, TypeRPointElement, TypeRFinishedElement>("R", (m, o) => { m.LineObject = o[0]; m.PathesObject = o[1]; m.PointsObject = o[2]; m.FinishedObject = o[3]; m.SymbolObject = o[4]; });
+            // The touch marks TypeG puts on the canvas.
+            Engine.Prefab("QuestionTypes/TypeG/TypeGCursor", () => Player.Build.Node("TypeGCursor", null, 0, 0, 60, 60, typeof(Image)));
         }
 
-        static void Manager<TManager>(string type) where TManager : Component =>
-            Engine.Prefab("QuestionTypes/Type" + type + "/Type" + type + "Manager", () => Player.Build.Node("Type" + type + "Manager", null, 0, 0, Screen.width, Screen.height, typeof(TManager)));
+        /// <summary>A tracing question: its manager with the drawn line and the parents of paths, points and finished
+        /// pictures, and the symbol; and its path, point and finished-picture elements.</summary>
+        static void Trace<TManager, TPath, TPoint, TFinished>(string type, Action<TManager, GameObject[]> bind) where TManager : Component
+        {
+            Manager<TManager>(type, (m, t) =>
+            {
+                GameObject Part(string name, params Type[] parts) => Player.Build.Node(name, t, 0, 0, Screen.width, Screen.height, parts);
+                bind(m, new[] { Part("LineObject", typeof(UILineRenderer)), Part("PathesObject"), Part("PointsObject"), Part("FinishedObject"), Part("SymbolObject", typeof(Image)) });
+            });
+            foreach (var t in new[] { typeof(TPath), typeof(TPoint), typeof(TFinished) })
+                Engine.Prefab("QuestionTypes/Type" + type + "/" + t.Name, () => Player.Build.Node(t.Name, null, 0, 0, 100, 100, typeof(Image), t));
+        }
 
-        /// <summary>A tap question's manager and its element: a picture with the element's script and parts.</summary>
+        /// <summary>A question type's manager, the screen's size; parts adds the objects its fields name.</summary>
+        static void Manager<TManager>(string type, Action<TManager, Transform> parts = null) where TManager : Component =>
+            Engine.Prefab("QuestionTypes/Type" + type + "/Type" + type + "Manager", () =>
+            {
+                var go = Player.Build.Node("Type" + type + "Manager", null, 0, 0, Screen.width, Screen.height, typeof(TManager));
+                parts?.Invoke(go.GetComponent<TManager>(), go.transform);
+                return go;
+            });
+
+        /// <summary>A question's manager and its element: a picture with the element's script and parts.</summary>
         static GameObject Question<TManager, TElement>(string type, params Type[] parts) where TManager : Component where TElement : Component
         {
             Manager<TManager>(type);

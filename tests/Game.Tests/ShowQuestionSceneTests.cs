@@ -40,16 +40,27 @@ public class ShowQuestionSceneTests
         return p;
     }
 
-    /// <summary>Taps each object under the Canvas once it is up and the guide is silent (no guard).</summary>
+    /// <summary>Waits until the object under the Canvas is up and the guide is silent (no guard).</summary>
+    static void Ready(Play p, string path)
+    {
+        p.Until(() => p.Sees("Canvas/" + path));
+        p.Do("wait 0.1");
+        p.Until(() => !p.Sees("Canvas/Gaurd"));
+    }
+
     static void Tap(Play p, params string[] paths)
     {
         foreach (var path in paths)
         {
-            p.Until(() => p.Sees("Canvas/" + path));
-            p.Do("wait 0.1");
-            p.Until(() => !p.Sees("Canvas/Gaurd"));
+            Ready(p, path);
             Assert.Equal("", p.Do("click Canvas/" + path));
         }
+    }
+
+    static void Drag(Play p, string from, string to)
+    {
+        Ready(p, from);
+        Assert.Equal("", p.Do("drag Canvas/" + from + " Canvas/" + to));
     }
 
     /// <summary>Waits for the solved question's stored answer log.</summary>
@@ -129,6 +140,53 @@ public class ShowQuestionSceneTests
     }
 
     [Fact]
+    public void TypeBDragToMatchPairs()
+    {
+        var p = Open(0, 4, "101B01");
+        Drag(p, "QuestionManager/TypeBManager/typeBElement[0]", "QuestionManager/TypeBManager/typeBElement[3]");
+        Drag(p, "QuestionManager/TypeBManager/typeBElement[0]", "QuestionManager/TypeBManager/typeBElement[2]");
+        Assert.True(p.Sees("Canvas/QuestionManager/TypeBManager/Line(Clone)"));
+        Drag(p, "QuestionManager/TypeBManager/typeBElement[1]", "QuestionManager/TypeBManager/typeBElement[3]");
+        Stored(p, "101B01", 1);
+    }
+
+    [Fact]
+    public void TypeIDragPicturesOntoTheirTargets()
+    {
+        var p = Open(0, 4, "101I01");
+        Drag(p, "QuestionManager/TypeIManager/typeIElement[1]", "QuestionManager/TypeIManager/typeIElement[2]");
+        Assert.True(p.Sees("Canvas/QuestionManager/TypeIManager/typeIElement[1]", "(560,540"));
+        Drag(p, "QuestionManager/TypeIManager/typeIElement[1]", "QuestionManager/TypeIManager/typeIElement[0]");
+        Stored(p, "101I01", 1);
+    }
+
+    /// <summary>Leaves the first path from its first point (a fail), then traces each path through its points.</summary>
+    static void Trace(Play p, string manager, params int[] pathYs)
+    {
+        Ready(p, "QuestionManager/" + manager + "/PointsObject/Point[0]");
+        foreach (var c in new[] { "press 710 " + pathYs[0], "move 710 " + (pathYs[0] - 150), "release", "wait 1" }) p.Do(c);
+        foreach (var y in pathYs)
+            foreach (var c in new[] { "press 710 " + y, "move 1210 " + y, "release", "wait 1" }) p.Do(c);
+    }
+
+    [Fact]
+    public void TypeGTraceEachPathThroughItsPoints()
+    {
+        var p = Open(0, 4, "102G01");
+        Trace(p, "TypeGManager", 690, 390);
+        Stored(p, "102G01", 1);
+    }
+
+    [Fact]
+    public void TypeRTraceEachPathThroughItsPoints()
+    {
+        var p = Open(0, 4, "103R01");
+        Trace(p, "TypeRManager", 540);
+        Stored(p, "103R01", 1);
+        Assert.False(p.Sees("Canvas/QuestionManager/TypeRManager/PointsObject/Point[0]"));
+    }
+
+    [Fact]
     public void ADistrictPlayedToItsEndIsPassedAndTheNextOneFetchedMeanwhileOpens()
     {
         // District 1 lacks a voice until the game fetches it.
@@ -139,7 +197,7 @@ public class ShowQuestionSceneTests
         Tap(p, "WinPopUp/Next");
         Tap(p, "QuestionManager/TypeCManager/typeCElement[0]", "QuestionManager/TypeCManager/typeCElement[1]", "QuestionManager/TypeCManager/typeCElement[2]", "WinPopUp/Next");
         Tap(p, "QuestionManager/TypeFManager/typeFElement[0]", "QuestionManager/TypeFManager/typeFElement[1]", "QuestionManager/TypeFManager/typeFElement[1]");
-        p.Until(() => Shared.SelectedDistrictID == 1 && !p.Sees("Canvas/QuestionManager/TypeFManager"));
+        p.Until(() => p.Sees("Canvas/InfoText", "101B01"));
         Assert.Equal(PassState.Pass, LocalDataService.DBGetDistrictState(0, 0, -1));
         Assert.Equal(3, LocalDataService.GetQuestionLogs().Count);
     }
