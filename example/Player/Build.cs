@@ -7,10 +7,11 @@ namespace Player
 {
     static class Build
     {
-        /// <summary>A root canvas at the screen's centre, the screen's size, with a raycaster.</summary>
-        public static GameObject Canvas(string name, int sortingOrder = 0)
+        /// <summary>A root canvas at the screen's centre, the screen's size, with a raycaster unless told.</summary>
+        public static GameObject Canvas(string name, int sortingOrder = 0, bool raycaster = true)
         {
-            var go = new GameObject(name, typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
+            var go = new GameObject(name, typeof(RectTransform), typeof(Canvas));
+            if (raycaster) go.AddComponent<GraphicRaycaster>();
             var rt = (RectTransform)go.transform;
             rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
             rt.sizeDelta = new Vector2(Screen.width, Screen.height);

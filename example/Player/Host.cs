@@ -32,7 +32,8 @@ namespace Player
         public bool HasQuit { get; private set; }
 
         /// <param name="realTime">Frames at the pace of the clock; otherwise as fast as the game's worker threads allow (tests).</param>
-        public Host(string dataDir, bool offline, TextWriter output, bool realTime)
+        /// <param name="screen">The screen's size in pixels, 1920x1080 unless told.</param>
+        public Host(string dataDir, bool offline, TextWriter output, bool realTime, Vector2? screen = null)
         {
             this.output = output;
             this.realTime = realTime;
@@ -48,8 +49,8 @@ namespace Player
                 Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:9/");
                 Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", "http://127.0.0.1:9/CleverKidResources/");
             }
-            Screen.width = 1920;
-            Screen.height = 1080;
+            Screen.width = (int)(screen?.x ?? 1920);
+            Screen.height = (int)(screen?.y ?? 1080);
             Application.quitting -= Quitting;
             Application.quitting += Quitting;
             Assets.Register();
@@ -246,6 +247,8 @@ namespace Player
                     var r = ScreenRect(rt);
                     sb.AppendFormat(CultureInfo.InvariantCulture, " ({0:0},{1:0} {2:0}x{3:0})", r.center.x, r.center.y, r.width, r.height);
                 }
+                else sb.AppendFormat(CultureInfo.InvariantCulture, " at ({0:0.##},{1:0.##})", t.position.x, t.position.y);
+                if (t.localEulerAngles != Vector3.zero) sb.Append(" turned ").Append(t.localEulerAngles);
                 foreach (var c in t.gameObject.GetComponents<Component>()) State(c, sb);
                 sb.Append('\n');
                 foreach (Transform child in t) Walk(child, depth + 1);

@@ -117,6 +117,8 @@ namespace Player
             // Activation code with its resend countdown.
             var code = ui.ActivationPage.transform;
             ui.TimerText = Player.Build.Label("TimerText", code, 0, 250, 300, 100, "", false);
+            // The number the code was sent to, as the phone page shows it.
+            Player.Build.Label("PhoneNumber", code, 0, 380, 600, 100, "", false).gameObject.AddComponent<TextEqual>().targetText = ui.TellInput.GetComponent<CustomKeyboard>().inputFieldText;
             ui.ActivationCodeInput = KeyField("ActivationCodeInput", code, 0, -150, 600, 50);
             ui.ActivationNextBttn = Player.Build.Button("Next", code, 0, -350, 300, 120, "تایید");
             ui.ResendActiveCodeBttn = psm.ResendButton = Player.Build.Button("Resend", code, -450, -350, 300, 120, "ارسال مجدد");

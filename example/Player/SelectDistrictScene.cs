@@ -49,6 +49,20 @@ namespace Player
             var content = (RectTransform)Player.Build.Node("Content", scroll.transform, 0, 0, Screen.width, Screen.height).transform;
             scroll.content = content;
 
+            // The camera follows the map as it scrolls; the background behind it scrolls with the camera (100 px a unit), repeating.
+            var camera = new GameObject("Main Camera", typeof(Camera), typeof(Follow));
+            camera.GetComponent<Follow>().target = content;
+            var background = new GameObject("Background");
+            var cycle = background.AddComponent<SpriteCycle>();
+            for (int i = 0; i < 3; i++)
+            {
+                var layer = new GameObject("Layer" + i).AddComponent<SpriteRenderer>();
+                layer.transform.SetParent(background.transform, false);
+                layer.sprite = Assets.Sprite("Hills" + i, 640, 1080);
+                cycle.spriteRenderers.Add(layer);
+            }
+            background.AddComponent<SpriteCycleParallax>().factor = new Vector2(0.01f, 0);
+
             var manager = new GameObject("SelectDistrictManager").AddComponent<SelectDistrictManager>();
             manager.Content = content;
             manager.scrollRect = scroll;
@@ -71,12 +85,14 @@ namespace Player
             foreach (var name in Characters)
             {
                 var holder = Player.Build.Node(name + "Holder", content, 0, 0, 100, 100);
-                var character = Player.Build.Node(name, holder.transform, 0, 0, 8, 10, typeof(Animator));
+                var character = Player.Build.Node(name, holder.transform, 0, 0, 8, 10, typeof(Animator), typeof(CharacterMotion));
                 character.transform.localScale = new Vector3(30, 30, 1);
                 character.SetActive(false);
                 manager.Characters.Add((RectTransform)character.transform);
 
-                var timeline = new GameObject(name + "Timeline", typeof(PlayableDirector), typeof(TimelinePlayable));
+                // The first visit's intro; its button pauses it.
+                var timeline = Player.Build.Node(name + "Timeline", canvas, 0, 0, Screen.width, Screen.height, typeof(PlayableDirector), typeof(TimelinePlayable));
+                Player.Build.Button("Pause", timeline.transform, 840, -440, 200, 120, "توقف").Calls(timeline.GetComponent<TimelinePlayable>(), "Pause");
                 timeline.SetActive(false);
                 manager.CharactersTimelines.Add(timeline);
             }

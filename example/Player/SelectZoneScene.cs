@@ -38,7 +38,15 @@ namespace Player
                 // The page's picture is what a swipe grabs.
                 zones[i] = Player.Build.Image("Zone" + i, swiperGo.transform, -3000 * i, 0, 1920, 1080, Assets.Sprite("Zone" + i, 1920, 1080)).gameObject;
                 zones[i].AddComponent<Animator>();
-                if (i < effects.Length) effects[i] = Player.Build.Node("ZoneEffect", zones[i].transform, 0, 0, 1920, 1080);
+                if (i < effects.Length)
+                {
+                    // The zone's effect starts its animation a moment after it shows, with a burst of sparkles that ends by itself.
+                    effects[i] = Player.Build.Node("ZoneEffect", zones[i].transform, 0, 0, 1920, 1080, typeof(Animator), typeof(AnimatorDelay));
+                    effects[i].GetComponent<AnimatorDelay>().delay = 0.5f;
+                    var sparkles = Player.Build.Node("Sparkles", effects[i].transform, 0, 200, 600, 300, typeof(CFX_AutoDestructShuriken));
+                    sparkles.GetComponent<CFX_AutoDestructShuriken>().OnlyDeactivate = true;
+                    sparkles.GetComponent<ParticleSystem>().duration = 1.5f;
+                }
                 if (i > 0) lockEffects[i - 1] = Player.Build.Node("ZoneLockEffect", zones[i].transform, 0, 50, 600, 600);
             }
 
@@ -55,7 +63,11 @@ namespace Player
             for (int i = 0; i < characters.Length; i++)
             {
                 characters[i] = Player.Build.Node("Character" + i, charactersGo.transform, 0, 0, 400, 500, typeof(Animator));
-                characters[i].GetComponent<Animator>().SetInteger("RandomAnimationCount", 3);
+                var animator = characters[i].GetComponent<Animator>();
+                animator.SetInteger("RandomAnimationCount", 3);
+                // Entering the get-in loop picks one of its variants and an idle blend.
+                animator.AddBehaviour("LoopRandomGetin", new RandomAnimation { Parameter = "GetinIndex", MaxValue = 3 });
+                animator.AddBehaviour("LoopRandomGetin", new RamdomFloatAnimation { Parameter = "IdleBlend", MaxValue = 2 });
             }
 
             // The parent question that guards the settings.

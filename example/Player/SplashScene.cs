@@ -17,12 +17,24 @@ namespace Player
             loader.GetComponent<Animator>().AddClipEvent("Start", 0.5f, "AnimationTrigger");
 
             new GameObject("Main Camera").AddComponent<Camera>();
+
+            // The pointer's cursor, drawn above everything and never hit by taps.
+            var cursorCanvas = Player.Build.Canvas("CursorCanvas", 200, raycaster: false);
+            var cursor = Player.Build.Image("Cursor", cursorCanvas.transform, 0, 0, 64, 64, Assets.Sprite("Cursor", 64, 64));
+            cursor.raycastTarget = false;
+            var controller = cursorCanvas.AddComponent<CursorController>();
+            controller.CursorImage = cursor;
+            controller.DefaultCursor = cursor.sprite;
+            controller.PressedCursor = Assets.Sprite("CursorPressed", 64, 64);
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var canvas = Player.Build.Canvas("Canvas").transform;
 
             var splash = new GameObject("SplashManager").AddComponent<SplashManager>();
             splash.CurrentVersion = 1;
             splash.MainPage = Player.Build.Page("MainPage", canvas);
+            // Wide (20:9) screens stretch the background to their width.
+            var fixer = Player.Build.Image("Background", splash.MainPage.transform, 0, 0, 1920, 1080, Assets.Sprite("SplashBackground", 1920, 1080)).gameObject.AddComponent<AspectRatioFixer>();
+            fixer._20by9Size = new Vector3(1.25f, 1, 1);
             Player.Build.Label("Title", splash.MainPage.transform, 0, 0, 1200, 200, "در حال بارگذاری");
 
             splash.PopUp = Player.Build.Page("PopUp", canvas);

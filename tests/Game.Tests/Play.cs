@@ -14,7 +14,7 @@ sealed class Play
     public readonly string Data;
 
     /// <param name="seed">Runs on the data folder before the game starts (the database is open there).</param>
-    public Play(bool offline = false, Action seed = null, string data = null)
+    public Play(bool offline = false, Action seed = null, string data = null, Vector2? screen = null)
     {
         var server = Bank.Server;
         // A new run of the program: the game's static state starts over.
@@ -28,7 +28,7 @@ sealed class Play
         LocalDataService.Initial();
         seed?.Invoke();
         writer = TextWriter.Synchronized(Log);
-        Host = new Player.Host(Data, offline, writer, realTime: false);
+        Host = new Player.Host(Data, offline, writer, realTime: false, screen);
     }
 
     /// <summary>A stored, signed-in account (the seeded parent of the server stand-in).</summary>

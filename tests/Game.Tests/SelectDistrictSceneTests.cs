@@ -51,7 +51,7 @@ public class SelectDistrictSceneTests
     {
         var p = Start();
         OpenMap(p);
-        Assert.True(p.Sees("ZeydTimeline", "timeline=zeydDistrictTimeline playing"));
+        Assert.True(p.Sees("Canvas/ZeydTimeline", "timeline=zeydDistrictTimeline playing"));
         Assert.False(p.Sees(Holder + "/Zeyd"));
         Assert.Equal("", p.Do("click Canvas/Back"));
         p.Until(() => p.Scene == "SelectZone" && p.Sees(ZoneImage));
@@ -68,7 +68,7 @@ public class SelectDistrictSceneTests
         Assert.True(p.Sees(Place(1), "(960,590 "));
         Assert.True(p.Sees(Holder, "(960,690 "));
         Assert.True(p.Sees(Holder + "/Zeyd"));
-        Assert.False(p.Sees("ZeydTimeline"));
+        Assert.False(p.Sees("Canvas/ZeydTimeline"));
     }
 
     [Fact]
