@@ -70,6 +70,9 @@ static class Bank
     /// <summary>Points the game at a new empty data folder and opens its database there.</summary>
     public static string FreshData()
     {
+        // A district download that an earlier test left running still writes to the database: let it end first.
+        for (int i = 0; i < 600 && DataService.downloadQueue.Count > 0; i++) System.Threading.Thread.Sleep(50);
+        System.Threading.Thread.Sleep(300);
         var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")) + "/";
         Directory.CreateDirectory(dir);
         Application.persistentDataPath = dir.TrimEnd('/');
