@@ -5,6 +5,14 @@ using UnityEngine.UI;
 
 namespace Player
 {
+    /// <summary>An animation state that slides its object to a height: onto the screen or off it.</summary>
+    sealed class Slide : StateMachineBehaviour
+    {
+        public float y;
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) =>
+            animator.transform.localPosition = new Vector3(0, y);
+    }
+
     static class Build
     {
         /// <summary>A root canvas at the screen's centre, the screen's size, with a raycaster unless told.</summary>

@@ -8,14 +8,6 @@ namespace Player
 {
     static class ParentScene
     {
-        /// <summary>The keyboard's Show and Hide clips: they slide it up onto the screen or down below it.</summary>
-        sealed class Slide : StateMachineBehaviour
-        {
-            public float y;
-            public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) =>
-                animator.transform.localPosition = new Vector3(0, y);
-        }
-
         public static void Build()
         {
             new GameObject("EventSystem").AddComponent<EventSystem>();

@@ -32,7 +32,14 @@ namespace Player
             // The win popup: FadeIn shows it, its Next button fades it out, and the end of FadeOut shows the next question.
             qm.WinPopUp = Player.Build.Node("WinPopUp", canvas, 0, 0, Screen.width, Screen.height, typeof(Animator), typeof(WinPopUp));
             qm.WinPopUp.GetComponent<WinPopUp>().manager = qm;
-            qm.WinPopUp.GetComponent<Animator>().AddClipEvent("FadeOut", 0.5f, "AnimationFinished");
+            var popup = qm.WinPopUp.GetComponent<Animator>();
+            popup.AddClipEvent("FadeOut", 0.5f, "AnimationFinished");
+            // Off the screen until it fades in.
+            qm.WinPopUp.transform.localPosition = new Vector3(0, -Screen.height);
+            popup.AddTransition("FadeIn", "Shown");
+            popup.AddTransition("FadeOut", "Hidden");
+            popup.AddBehaviour("Shown", new Slide { y = 0 });
+            popup.AddBehaviour("Hidden", new Slide { y = -Screen.height });
             Player.Build.Button("Next", qm.WinPopUp.transform, 0, -440, 300, 100).Calls(qm, "PopUpNextOnClick");
 
             // Covers the questions and the popup while the guide speaks.

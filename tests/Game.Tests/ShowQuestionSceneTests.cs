@@ -193,7 +193,7 @@ public class ShowQuestionSceneTests
         var p = Open(0, 0, seed: () => File.Delete(LocalDataService.GetFilePath("GS20Q05")));
         Tap(p, "QuestionManager/TypeZManager/typeZElement/Button");
         Tap(p, "QuestionManager/TypeAManager/typeAElement[0]", "QuestionManager/TypeAManager/typeAElement[2]");
-        Assert.True(p.Sees("Canvas/WinPopUp", "FadeIn"));
+        Assert.True(p.Sees("Canvas/WinPopUp", "(960,540 1920x1080) anim(Shown"));
         Tap(p, "WinPopUp/Next");
         Tap(p, "QuestionManager/TypeCManager/typeCElement[0]", "QuestionManager/TypeCManager/typeCElement[1]", "QuestionManager/TypeCManager/typeCElement[2]", "WinPopUp/Next");
         Tap(p, "QuestionManager/TypeFManager/typeFElement[0]", "QuestionManager/TypeFManager/typeFElement[1]", "QuestionManager/TypeFManager/typeFElement[1]");
