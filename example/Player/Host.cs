@@ -47,7 +47,7 @@ namespace Player
             {
                 // No network: the game's addresses lead to a closed port on this machine.
                 Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:9/");
-                Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", "http://127.0.0.1:9/CleverKidResources/");
+                Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", "http://127.0.0.1:9/");
             }
             Screen.width = (int)(screen?.x ?? 1920);
             Screen.height = (int)(screen?.y ?? 1080);
