@@ -89,7 +89,7 @@ namespace UnityEngine
                 if (b.m_Live && !b.m_Started)
                 {
                     b.m_Started = true;
-                    if (Call(b, "Start") is IEnumerator routine) StartCoroutine(b, routine, null);
+                    if (Call(b, "Start") is IEnumerator routine) StartCoroutine(b, routine);
                 }
             foreach (var b in live.OfType<MonoBehaviour>()) if (b.m_Live && b.m_Started) Call(b, "Update");
             StepCoroutines();
@@ -211,7 +211,7 @@ namespace UnityEngine
                 if (b.m_Awoken && b is MonoBehaviour) Call(b, "OnDestroy");
             }
             c.m_Destroyed = true;
-            if (c is MonoBehaviour m) StopCoroutines(m, x => true);
+            if (c is MonoBehaviour m) StopCoroutines(m);
             if (!(c is Transform)) c.gameObject.m_Components.Remove(c);
         }
 
@@ -356,23 +356,23 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = owner, m_Name = name };
+            var co = new Coroutine { m_Owner = owner };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Advance(co);
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var c in s_Coroutines.Where(c => c.m_Owner == (object)owner && which(c))) c.m_Done = true;
+            foreach (var c in s_Coroutines.Where(c => c.m_Owner == (object)owner)) c.m_Done = true;
         }
 
         static void StepCoroutines()
@@ -450,17 +450,11 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
     public static class SceneManager
     {
         /// <summary>The scene is built at the start of the next frame; the operation is then done.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName) => Engine.LoadSceneAsync(sceneName);
         public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName);
-        public static Scene GetActiveScene() => new Scene { name = Engine.CurrentScene };
     }
 }
 

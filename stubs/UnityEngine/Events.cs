@@ -24,8 +24,6 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string method, params object[] args) =>
             m_Persistent.Add(new PersistentCall { target = target, method = method, args = args });
 
-        public int GetPersistentEventCount() => m_Persistent.Count;
-        public void RemoveAllListeners() => m_Calls.Clear();
 
         protected void InvokeAll(params object[] eventArgs)
         {
@@ -62,14 +60,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
         public void Invoke() => InvokeAll();
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
         public void Invoke(T0 arg0) => InvokeAll(arg0);
     }
 }
@@ -93,7 +89,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject => EventSystem.s_Selected;
     }
 
     public class PointerEventData : BaseEventData

@@ -44,8 +44,7 @@ namespace UnityEngine
         [NonSerialized] float m_StartTime;
         [NonSerialized] bool m_Playing;
         public AudioClip clip { get; set; }
-        public bool loop { get; set; }
-        public bool isPlaying => m_Playing && isActiveAndEnabled && clip != null && (loop || Time.time - m_StartTime < clip.length);
+        public bool isPlaying => m_Playing && isActiveAndEnabled && clip != null && Time.time - m_StartTime < clip.length;
         public void Play() { m_Playing = true; m_StartTime = Time.time; }
         public void Stop() => m_Playing = false;
     }
@@ -155,9 +154,7 @@ namespace UnityEngine
         }
         public void ResetTrigger(string name) { var p = Param(name, false); if (p != null && p.isTrigger) p.value = 0; }
         public void SetBool(string name, bool value) => Param(name, true).value = value ? 1 : 0;
-        public bool GetBool(string name) => (Param(name, false)?.value ?? 0) != 0;
         public void SetFloat(string name, float value) => Param(name, true).value = value;
-        public float GetFloat(string name) => Param(name, false)?.value ?? 0;
         public void SetInteger(string name, int value) => Param(name, true).value = value;
         public int GetInteger(string name) => (int)(Param(name, false)?.value ?? 0);
         public void SetLayerWeight(int layerIndex, float weight) => m_LayerWeights[layerIndex] = weight;

@@ -13,9 +13,8 @@ namespace UnityEngine
     {
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
-        public static int frameCount { get; private set; }
-        internal static void Advance(float dt) { deltaTime = dt; time += dt; frameCount++; }
-        internal static void Reset() { deltaTime = 0; time = 0; frameCount = 0; }
+        internal static void Advance(float dt) { deltaTime = dt; time += dt; }
+        internal static void Reset() { deltaTime = 0; time = 0; }
     }
 
     public enum KeyCode
@@ -157,8 +156,7 @@ namespace UnityEngine
     /// <summary>The phone's own keyboard: up while an input field is selected.</summary>
     public static class TouchScreenKeyboard
     {
-        public static bool visible => EventSystems.EventSystem.current != null && EventSystems.EventSystem.current.currentSelectedGameObject != null
-            && EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<UI.InputField>() != null;
+        public static bool visible => EventSystems.EventSystem.s_Selected && EventSystems.EventSystem.s_Selected.GetComponent<UI.InputField>() != null;
     }
 
     /// <summary>Java classes exist only on Android; this host is not Android.</summary>
