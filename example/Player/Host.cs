@@ -199,7 +199,7 @@ namespace Player
             Press(at);
             Release();
             if (ReferenceEquals(hit, null)) return "nothing to tap at " + at + "\n";
-            return hit == target || hit.transform.IsChildOf(target.transform) ? "" : "tapped " + PathOf(hit) + " (it covers " + path + ")\n";
+            return hit.transform.IsChildOf(target.transform) ? "" : "tapped " + PathOf(hit) + " (it covers " + path + ")\n";
         }
 
         string Drag(string arg)

@@ -41,7 +41,8 @@ static class Bank
 
     static GameServer.Server s_Server;
 
-    /// <summary>The server stand-in, started once on a free port, with the game's address settings pointed at it.</summary>
+    /// <summary>The server stand-in, started once on a free port; each use points the game's address settings at it
+    /// (an offline Player points them elsewhere).</summary>
     public static GameServer.Server Server
     {
         get
@@ -50,9 +51,9 @@ static class Bank
             {
                 s_Server = new GameServer.Server(Data, GameServer.Server.FreePort()) { Log = TextWriter.Null };
                 s_Server.Start();
-                Environment.SetEnvironmentVariable("GAME_SERVER_URL", s_Server.BaseUrl);
-                Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", s_Server.BaseUrl + "CleverKidResources/");
             }
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", s_Server.BaseUrl);
+            Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", s_Server.BaseUrl + "CleverKidResources/");
             return s_Server;
         }
     }
@@ -67,13 +68,13 @@ static class Bank
         }
     }
 
-    /// <summary>Points the game at a new empty data folder and opens its database there.</summary>
-    public static string FreshData()
+    /// <summary>Points the game at a data folder (a new empty one unless given) and opens its database there.</summary>
+    public static string FreshData(string dir = null)
     {
         // A district download that an earlier test left running still writes to the database: let it end first.
         for (int i = 0; i < 600 && DataService.downloadQueue.Count > 0; i++) System.Threading.Thread.Sleep(50);
         System.Threading.Thread.Sleep(300);
-        var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")) + "/";
+        dir = dir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")) + "/";
         Directory.CreateDirectory(dir);
         Application.persistentDataPath = dir.TrimEnd('/');
         LocalDataService.Initial();

@@ -16,16 +16,12 @@ sealed class Play
     /// <param name="seed">Runs on the data folder before the game starts (the database is open there).</param>
     public Play(bool offline = false, Action seed = null, string data = null, Vector2? screen = null)
     {
-        var server = Bank.Server;
+        _ = Bank.Server;
         // A new run of the program: the game's static state starts over.
         typeof(Shared).TypeInitializer.Invoke(null, null);
         typeof(LogSystem).TypeInitializer.Invoke(null, null);
         ParentSceneManager.IsLogined = false;
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
-        Environment.SetEnvironmentVariable("GAME_RESOURCES_URL", server.BaseUrl + "CleverKidResources/");
-        Data = data ?? Bank.FreshData();
-        Application.persistentDataPath = Data.TrimEnd('/');
-        LocalDataService.Initial();
+        Data = Bank.FreshData(data);
         seed?.Invoke();
         writer = TextWriter.Synchronized(Log);
         Host = new Player.Host(Data, offline, writer, realTime: false, screen);
