@@ -93,8 +93,13 @@ namespace Player
             Question<TypeIManager, TypeIElement>("I", typeof(AudioSource), typeof(Animator));
             Trace<TypeGManager, TypeGPathElement, TypeGPointElement, TypeGFinishedElement>("G", (m, o) => { m.LineObject = o[0]; m.PathesObject = o[1]; m.PointsObject = o[2]; m.FinishedObject = o[3]; m.SymbolObject = o[4]; });
             Trace<TypeRManager, TypeRPathElement, TypeRPointElement, TypeRFinishedElement>("R", (m, o) => { m.LineObject = o[0]; m.PathesObject = o[1]; m.PointsObject = o[2]; m.FinishedObject = o[3]; m.SymbolObject = o[4]; });
-            // The touch marks TypeG puts on the canvas.
-            Engine.Prefab("QuestionTypes/TypeG/TypeGCursor", () => Player.Build.Node("TypeGCursor", null, 0, 0, 60, 60, typeof(Image)));
+            // The touch marks TypeG puts on the canvas: pictures only, they catch no taps.
+            Engine.Prefab("QuestionTypes/TypeG/TypeGCursor", () =>
+            {
+                var mark = Player.Build.Image("TypeGCursor", null, 0, 0, 60, 60);
+                mark.raycastTarget = false;
+                return mark.gameObject;
+            });
         }
 
         /// <summary>A tracing question: its manager with the drawn line and the parents of paths, points and finished

@@ -178,6 +178,15 @@ public class ShowQuestionSceneTests
     }
 
     [Fact]
+    public void BackTappedMidTraceLeavesTheQuestion()
+    {
+        var p = Open(0, 4, "102G01");
+        Trace(p, "TypeGManager", 690);
+        Assert.Equal("", p.Do("click Canvas/Back"));
+        p.Until(() => p.Scene == "SelectDistrict");
+    }
+
+    [Fact]
     public void TypeRTraceEachPathThroughItsPoints()
     {
         var p = Open(0, 4, "103R01");
