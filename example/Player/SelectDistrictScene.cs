@@ -45,7 +45,8 @@ namespace Player
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var canvas = Player.Build.Canvas("Canvas").transform;
 
-            var scroll = Player.Build.Node("ScrollView", canvas, 0, 0, Screen.width, Screen.height, typeof(ScrollRect)).GetComponent<ScrollRect>();
+            // The map's viewport picture catches the drags that scroll it.
+            var scroll = Player.Build.Node("ScrollView", canvas, 0, 0, Screen.width, Screen.height, typeof(Image), typeof(ScrollRect)).GetComponent<ScrollRect>();
             var content = (RectTransform)Player.Build.Node("Content", scroll.transform, 0, 0, Screen.width, Screen.height).transform;
             scroll.content = content;
 

@@ -159,9 +159,16 @@ namespace UnityEngine.UI
         void Refresh() { if (m_CaptionText != null && m_Value < m_Options.Count) m_CaptionText.text = m_Options[m_Value].text; }
     }
 
-    public class ScrollRect : Behaviour
+    /// <summary>A scroll view: dragging moves its content sideways by the drag (no inertia, elasticity or bars).</summary>
+    public class ScrollRect : Behaviour, IBeginDragHandler, IDragHandler
     {
         public RectTransform content;
+        Vector2 m_ContentStart;
+
+        public void OnBeginDrag(PointerEventData eventData) => m_ContentStart = content.anchoredPosition;
+
+        public void OnDrag(PointerEventData eventData) =>
+            content.anchoredPosition = new Vector2(m_ContentStart.x + eventData.position.x - eventData.pressPosition.x, content.anchoredPosition.y);
     }
 
     /// <summary>Hits the running raycast-target graphics of its canvas (not those of canvases nested in it) under a point.</summary>

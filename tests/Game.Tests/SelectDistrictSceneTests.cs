@@ -69,6 +69,14 @@ public class SelectDistrictSceneTests
         Assert.True(p.Sees(Holder, "(960,690 "));
         Assert.True(p.Sees(Holder + "/Zeyd"));
         Assert.False(p.Sees("Canvas/ZeydTimeline"));
+
+        // A drag that starts on a district scrolls the map, and the camera with it; a tap then still opens it.
+        var camera = Player.Host.Find("Main Camera").transform.position.x;
+        foreach (var c in new[] { "press 960 590", "move 660 590", "release" }) p.Do(c);
+        Assert.True(p.Sees(Place(1), "(660,590 "));
+        Assert.Equal(camera - 300, Player.Host.Find("Main Camera").transform.position.x);
+        Assert.Equal("", p.Do("click " + Place(1)));
+        p.Until(() => p.Scene == "ShowQuestion");
     }
 
     [Fact]
