@@ -72,9 +72,11 @@ namespace UnityPersianSupport
 
                     for (int i = 1; i < words.Length; i++)
                     {
-                        // The height is read from the previous measurement. A rise in
-                        // preferredHeight after adding the word means the line wrapped in the
-                        // label, so the line is closed before this word.
+                        // The height is measured on the line so far. A rise in preferredHeight
+                        // after adding the word means the line wrapped in the label, so the line
+                        // is closed before this word.
+                        text.text = tempLine;
+                        text.Rebuild(CanvasUpdate.Prelayout);
                         float lastHeight = text.preferredHeight;
 
                         text.text = FixText(words[i]) + " " + tempLine;
@@ -482,8 +484,8 @@ namespace UnityPersianSupport
             final.Add(1740, 'ﻰ');//ی
             final.Add(1610, 'ﻰ');//ی
             final.Add(1571, 'ﺄ');//أ
-            final.Add(1569, 'ﺊ');//ئ
-            final.Add(1574, 'ﺀ');//ئ
+            final.Add(1569, 'ﺀ');//ء
+            final.Add(1574, 'ﺊ');//ئ
             #endregion
 
             #region Isolated
@@ -524,8 +526,8 @@ namespace UnityPersianSupport
             isolate.Add(1740, 'ﻯ');//ی
             isolate.Add(1610, 'ﻯ');//ی
             isolate.Add(1571, 'ﺃ');//أ
-            isolate.Add(1569, 'ﺉ');//ئ
-            isolate.Add(1574, 'ﺀ');//ئ
+            isolate.Add(1569, 'ﺀ');//ء
+            isolate.Add(1574, 'ﺉ');//ئ
             #endregion
         }
 

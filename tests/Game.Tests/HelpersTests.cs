@@ -27,6 +27,10 @@ public class HelpersTests
         Assert.Equal("!\uFE90\uFE91", Label("بب!"));
         Assert.Equal("\uFE8F\uFE8E\uFE91", Label("باب"));
         Assert.Equal("\u0661\u0662", Label("12"));
+        // Yeh with hamza ends a word in its final form; alone, it and hamza each keep their own glyph.
+        Assert.Equal("\uFE8A\uFE91", Label("بئ"));
+        Assert.Equal("\uFE89", Label("ئ"));
+        Assert.Equal("\uFE80", Label("ء"));
 
         var narrow = new GameObject("Question", typeof(RectTransform)).AddComponent<Text>();
         narrow.fontSize = 40;
