@@ -575,17 +575,16 @@ public static class LocalDataService
     {
         GameSetting g = new GameSetting(Shared.Music);
         string jsonSt = JsonUtility.ToJson(g);
-        // No "/" separator is added, so the file sits beside the persistent data folder, not
-        // inside it; LoadGameSetting uses the same path.
-        File.WriteAllText(Application.persistentDataPath + "gameSetting", jsonSt);
+        // The file sits inside the persistent data folder; LoadGameSetting uses the same path.
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "gameSetting"), jsonSt);
 
         Debug.Log("GameSetting Saved");
     }
     public static void LoadGameSetting()
     {
-        if (File.Exists(Application.persistentDataPath + "gameSetting"))
+        if (File.Exists(Path.Combine(Application.persistentDataPath, "gameSetting")))
         {
-            string jsonSt = File.ReadAllText(Application.persistentDataPath + "gameSetting");
+            string jsonSt = File.ReadAllText(Path.Combine(Application.persistentDataPath, "gameSetting"));
             Debug.Log("GameSetting Loaded");
             GameSetting g = JsonUtility.FromJson<GameSetting>(jsonSt);
             Shared.gameSetting = g;

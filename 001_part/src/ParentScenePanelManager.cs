@@ -11,6 +11,8 @@ public class ParentScenePanelManager : PageSwiperAuto
     public GameObject[] Pointers;
     
     private float OriginalEasing;
+    // Counts user inputs, so only the delay of the latest one turns auto swiping back on.
+    private int inputs;
 
 
     public bool AutoSwipe = true;
@@ -74,13 +76,13 @@ public class ParentScenePanelManager : PageSwiperAuto
 
     private void OnDrag()
     {
+        inputs++;
         AutoSwipe = false;
         Easing = OriginalEasing;
     }
     private void OnEndDrag()
     {
-        // Each drag or arrow press starts its own delay, so an earlier one can turn auto swiping
-        // back on before the latest 7 seconds pass.
+        // Each drag or arrow press starts its own delay; a later input outdates the earlier ones.
         StartCoroutine(Delay());
     }
     public IEnumerator AutoPageSwiper()
@@ -97,7 +99,9 @@ public class ParentScenePanelManager : PageSwiperAuto
     }
     public IEnumerator Delay()
     {
+        int input = ++inputs;
         yield return new WaitForSeconds(7f);
-        AutoSwipe = true;
+        if (input == inputs)
+            AutoSwipe = true;
     }
 }

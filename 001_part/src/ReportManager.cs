@@ -112,14 +112,13 @@ public class ReportManager : MonoBehaviour
     {
         bool InputError = false;
 
-        // Regex.IsMatch with " +" is true when the text contains a space anywhere, not only when
-        // it is all spaces.
-        if (MotherNameField.text.Equals("") || System.Text.RegularExpressions.Regex.IsMatch(MotherNameField.text, " +"))
+        // "^ +$" is true only when the text is all spaces, so a name of two words passes.
+        if (MotherNameField.text.Equals("") || System.Text.RegularExpressions.Regex.IsMatch(MotherNameField.text, "^ +$"))
         {
             Debug.Log("Empty input on : MotherNameField");
             InputError = true;
         }
-        if (FatherNameField.text.Equals("") || System.Text.RegularExpressions.Regex.IsMatch(FatherNameField.text, " +") )
+        if (FatherNameField.text.Equals("") || System.Text.RegularExpressions.Regex.IsMatch(FatherNameField.text, "^ +$") )
         {
             Debug.Log("Empty Input on : FatherNameField");
             InputError = true;

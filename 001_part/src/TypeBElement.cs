@@ -73,7 +73,7 @@ public class TypeBElement : MonoBehaviour
     }
     /// <summary>
     /// Marks a matched element and turns off its EventTrigger so it can no longer start or end a
-    /// drag.
+    /// drag; the hover flag is cleared here, since no pointer exit reaches it afterwards.
     /// </summary>
     public void SetSelectedState(TypeBManager manager)
     {
@@ -86,6 +86,7 @@ public class TypeBElement : MonoBehaviour
             GetComponent<RectTransform>().localScale = Vector3.one;
         }
         trigger.enabled = false;
+        PlayPointerExitAnimation();
     }
 
     public void PlayTrueAnimation()

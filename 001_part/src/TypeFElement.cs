@@ -45,9 +45,8 @@ public class TypeFElement : MonoBehaviour
 
     public void RotateElement()
     {
-        // The z angle uses localRotation.z, the quaternion component, not degrees, times
-        // deltaTime. The result is close to minus 90 degrees per call, but not exactly.
-        transform.Rotate(new Vector3(0, 0, Time.deltaTime * transform.localRotation.z - 90));
+        // Each call turns the tile by exactly minus 90 degrees about z.
+        transform.Rotate(new Vector3(0, 0, -90));
     }
     public void ResetImage()
     {
