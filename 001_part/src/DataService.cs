@@ -178,36 +178,42 @@ public class DataService : MonoBehaviour
             // resource pass even though the previous one cleared the flag.
             WaitForLoadResources = true;
             GetQuestionsByDistrictResult = new List<QuestionBase>();
-            var qtable = LocalDataService.DBGetQuestionsByDistrict(zid, did);
-            // Questions are returned in Arrange order regardless of the order the database gives.
-            qtable = qtable.OrderBy(x => x.Arrange).ToList();
-            for (int i = 0; i < qtable.Count; i++)
+            // A question that fails to read, or a failed query, is logged and the questions read
+            // so far still go to the resource pass, which clears WaitForLoadResources.
+            try
             {
-                var question = QuestionBase.ParseXML(qtable[i].XML);
-                question.QID = qtable[i].QID;
-                question.FileSizes = QuestionBase.ParseResourcesSizeXML(qtable[i].ResourcesSize);
-                question.info = "";
-                question.info += qtable[i].OriginalID + "\n";
-                var t = new List<string>();
-                t.AddRange(question.Pictures.Keys);
-                t.AddRange(question.Voices.Keys);
-                // Empty keys are dropped so that unused media slots are not reported as missing
-                // files.
-                t.RemoveAll(x => x == "");
-                try
+                var qtable = LocalDataService.DBGetQuestionsByDistrict(zid, did);
+                // Questions are returned in Arrange order regardless of the order the database gives.
+                qtable = qtable.OrderBy(x => x.Arrange).ToList();
+                for (int i = 0; i < qtable.Count; i++)
                 {
-                    for (int j = 0; j < t.Count; j++)
+                    var question = QuestionBase.ParseXML(qtable[i].XML);
+                    question.QID = qtable[i].QID;
+                    question.FileSizes = QuestionBase.ParseResourcesSizeXML(qtable[i].ResourcesSize);
+                    question.info = "";
+                    question.info += qtable[i].OriginalID + "\n";
+                    var t = new List<string>();
+                    t.AddRange(question.Pictures.Keys);
+                    t.AddRange(question.Voices.Keys);
+                    // Empty keys are dropped so that unused media slots are not reported as missing
+                    // files.
+                    t.RemoveAll(x => x == "");
+                    try
                     {
-                        if (!LocalDataService.IsFileExist(t[j], question.FileSizes[t[j]]))
+                        for (int j = 0; j < t.Count; j++)
                         {
-                            Debug.LogError(t[j] + " does not exist!");
+                            if (!LocalDataService.IsFileExist(t[j], question.FileSizes[t[j]]))
+                            {
+                                Debug.LogError(t[j] + " does not exist!");
+                            }
                         }
                     }
-                }
-                catch (Exception ex) { Debug.Log("QID: " + question.QID + "   " + ex.Message); }
+                    catch (Exception ex) { Debug.Log("QID: " + question.QID + "   " + ex.Message); }
 
-                GetQuestionsByDistrictResult.Add(question);
+                    GetQuestionsByDistrictResult.Add(question);
+                }
             }
+            catch (Exception ex) { Debug.LogError("Handled Error: " + ex); }
 
             // Sprite and audio loading goes through Unity APIs, so the coroutine is started on the
             // main thread through the dispatcher rather than from this worker thread.
@@ -429,10 +435,13 @@ public class DataService : MonoBehaviour
                 // and the callback gets "Error" with full counts.
                 if (!LocalDataService.IsFileExist(resources.ElementAt(i).Key, resources.ElementAt(i).Value))
                 {
-                    IsDownloading = false;
                     // The entry is dequeued before StartNextDownload is called, so the next Peek
                     // sees the following district and not this one again.
-                    downloadQueue.Dequeue();
+                    lock (downloadQueue)
+                    {
+                        IsDownloading = false;
+                        downloadQueue.Dequeue();
+                    }
                     StartNextDownload();
                     LocalDataService.DBUpdateProgress(download.zid, download.did);
                     download.progressFunction(download.zid, download.did, "Error", resources.Count, (int)totalDownloaded, (int)totalDownloaded, resources.Count);
@@ -444,8 +453,11 @@ public class DataService : MonoBehaviour
             }
         }
         download.progressFunction(download.zid, download.did, "Download Finished", resources.Count, (int)totalDownloaded, (int)totalDownloaded, resources.Count);
-        IsDownloading = false;
-        downloadQueue.Dequeue();
+        lock (downloadQueue)
+        {
+            IsDownloading = false;
+            downloadQueue.Dequeue();
+        }
         LocalDataService.DBUpdateProgress(download.zid, download.did);
         StartNextDownload();
     }
@@ -462,21 +474,25 @@ public class DataService : MonoBehaviour
             did = did,
             progressFunction = showProgFunc
         };
-        downloadQueue.Enqueue(temp);
+        lock (downloadQueue) downloadQueue.Enqueue(temp);
         StartNextDownload();
     }
 
     /// <summary>
-    /// The IsDownloading check is not locked, so calls from different threads could both start a
-    /// download for the same head entry.
+    /// The queue and the IsDownloading check are locked, and the flag is set before the worker
+    /// starts, so calls in quick succession or from different threads start one download at a time.
     /// </summary>
     public void StartNextDownload()
     {
-        if (downloadQueue.Count > 0 && !IsDownloading)
+        lock (downloadQueue)
         {
-            new _getDistrictResourcesDelegate(_getDistrictResources).BeginInvoke(downloadQueue.Peek(), delegate (IAsyncResult p)
+            if (downloadQueue.Count > 0 && !IsDownloading)
             {
-            }, null);
+                IsDownloading = true;
+                new _getDistrictResourcesDelegate(_getDistrictResources).BeginInvoke(downloadQueue.Peek(), delegate (IAsyncResult p)
+                {
+                }, null);
+            }
         }
     }
 
@@ -671,11 +687,13 @@ public class DataService : MonoBehaviour
             try
             {
                 var request = (HttpWebRequest)HttpWebRequest.Create("http://www.microsoft.com");
-                var response = request.GetResponse();
-                // The time comes from the HTTP Date header, which is in RFC 1123 format and always
-                // in GMT, so it is parsed as UTC.
-                var khar = DateTime.ParseExact(response.Headers["date"], "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeUniversal);
-                return khar ;
+                using (var response = request.GetResponse())
+                {
+                    // The time comes from the HTTP Date header, which is in RFC 1123 format and
+                    // always in GMT, so it is parsed as UTC.
+                    var khar = DateTime.ParseExact(response.Headers["date"], "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeUniversal);
+                    return khar ;
+                }
             }
             catch (System.Exception ex)
             {

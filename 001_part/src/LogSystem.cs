@@ -55,13 +55,15 @@ public static class LogSystem
     }
 
     /// <summary>
-    /// Stores the pending records, clears them only after the store call returns, then sends to the
-    /// server when more than 10 rows are stored.
+    /// Stores the pending records, removes them only after the store call returns (records added
+    /// meanwhile stay for the next commit), then sends to the server when more than 10 rows are
+    /// stored.
     /// </summary>
     public static IEnumerator CommitLogs()
     {
         List<QuestionLogs> res = new List<QuestionLogs>();
-        foreach (var item in questionLogs)
+        var pending = new List<QLog>(questionLogs);
+        foreach (var item in pending)
         {
             res.Add(new QuestionLogs() { QID = item.qid, OrginalQID = item.orginalqid, Corrects = item.corrects, Date = item.date, Fails = item.fails, FinishedSuccessfully = item.finishedsuccessfully, ChoiceName = item.choicename, TimeToAnswer = item.timetoanswer.TotalMinutes, TimeToFirstInteract = item.timeto_firstinteract.TotalMinutes- AppStart.TotalMinutes , Tries = item.tries });
         }
@@ -69,7 +71,7 @@ public static class LogSystem
         if (res.Count > 0)
         {
             yield return CleverKid.Shared.DataService.AddQuestionLog(res);
-            questionLogs.Clear();
+            foreach (var item in pending) questionLogs.Remove(item);
             yield return CleverKid.Shared.DataService.GetLogsCount();
             if (CleverKid.Shared.DataService.GetLogsCountResult > 10)
             {

@@ -132,10 +132,18 @@ public class PageSwiperAuto : MonoBehaviour, IDragHandler, IEndDragHandler
 
             ControlArrows();
            
-                if (pIndex == LastPageIndex)
-                    NextPage = null;
+            // Both neighbours are set at the ends too, since a jump from GotoPage leaves the old
+            // ones in place.
+            if (pIndex == LastPageIndex)
+            {
+                NextPage = null;
+                PrevPage = Pages[pIndex - 1];
+            }
             else if (pIndex == 0)
+            {
                 PrevPage = null;
+                NextPage = Pages[pIndex + 1];
+            }
             else 
             {
                 NextPage = Pages[pIndex + 1];

@@ -124,23 +124,26 @@ public class ParentSceneManager : MonoBehaviour
 
         if (input.text != "")
         {
+            // Text that is not a number, or too large for an int, reads as 0, a wrong answer.
+            int answer;
+            int.TryParse(input.text, out answer);
             // Expected answers follow the ParentSQ order: 35, 22, 12, 17, 47.
             switch (randomSQIndex)
             {
                 case 0:
-                    if (int.Parse(input.text) == 35) { check = true; }
+                    if (answer == 35) { check = true; }
                     break;
                 case 1:
-                    if (int.Parse(input.text) == 22) { check = true; }
+                    if (answer == 22) { check = true; }
                     break;
                 case 2:
-                    if (int.Parse(input.text) == 12) { check = true; }
+                    if (answer == 12) { check = true; }
                     break;
                 case 3:
-                    if (int.Parse(input.text) == 17) { check = true; }
+                    if (answer == 17) { check = true; }
                     break;
                 case 4:
-                    if (int.Parse(input.text) == 47) { check = true; }
+                    if (answer == 47) { check = true; }
                     break;
             }
 
@@ -231,7 +234,7 @@ public class ParentSceneManager : MonoBehaviour
             InvalidPhoneNumberDialog.SetTrigger("Start");
             return;
         }
-        else if (tellNumber.Length < 11 || !Regex.IsMatch(tellNumber, "09\\d{9}"))
+        else if (tellNumber.Length < 11 || !Regex.IsMatch(tellNumber, "^09\\d{9}$"))
         {
             InvalidPhoneNumberDialog.transform.Find("Text").GetComponent<Text>().text = PersianFixer.FixText("شماره تلفن نامعتبر است", false);
             InvalidPhoneNumberDialog.SetTrigger("Start");
@@ -296,7 +299,7 @@ public class ParentSceneManager : MonoBehaviour
 
     public void CheckActivationCode(string input)
     {
-        if (!Regex.IsMatch(input, " *"))
+        if (Regex.IsMatch(input, "^ *$"))
         {
             InvalidActivationCodeDialog.transform.Find("Text").GetComponent<Text>().text = PersianFixer.FixText("لطفا کد ارسال شده را وارد نمایید", false);
             InvalidActivationCodeDialog.SetTrigger("Start");

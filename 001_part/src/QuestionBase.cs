@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using UnityEngine.Networking;
 using System.Net.Http;
 using System.Collections.Generic;
+using System.Globalization;
 
 public abstract class QuestionBase
 {
@@ -91,10 +92,9 @@ public abstract class QuestionBase
 
                         objE.Picture = new CleverKid.MetaSprite(el2.Attribute("PictureID").Value);
                         TypeAElements.AddPictures(el2.Attribute("PictureID").Value);
-                        // float.Parse uses the current thread culture. On a device whose locale
-                        // writes a comma as the decimal separator, "1.5" would be rejected or read
-                        // differently.
-                        objE.Position = new Vector2(float.Parse(el2.Attribute("PositionX").Value), float.Parse(el2.Attribute("PositionY").Value));
+                        // Positions are read with the invariant culture, so "1.5" means the same on a
+                        // device whose locale writes a comma as the decimal separator.
+                        objE.Position = new Vector2(float.Parse(el2.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(el2.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                         // bool.Parse ignores case and accepts only "true" or "false", so a value
                         // such as "1" throws FormatException.
                         objE.IsButton = bool.Parse(el2.Attribute("IsButton").Value);
@@ -130,7 +130,7 @@ public abstract class QuestionBase
                         objE.ElementID = int.Parse(e.Attribute("ElementID").Value);
                         objE.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                         obj.AddPictures(e.Attribute("PictureID").Value);
-                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value), float.Parse(e.Attribute("PositionY").Value));
+                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                         objE.OnSelectedPicture = new CleverKid.MetaSprite(e.Attribute("OnSelectPicture").Value);
                         obj.AddPictures(e.Attribute("OnSelectPicture").Value);
                         objE.DestinationElementID = int.Parse(e.Attribute("DestinationElementID").Value);
@@ -157,7 +157,7 @@ public abstract class QuestionBase
 
                         objE.Picture = new CleverKid.MetaSprite(el2.Attribute("PictureID").Value);
                         TypeCElements.AddPictures(el2.Attribute("PictureID").Value);
-                        objE.Position = new Vector2(float.Parse(el2.Attribute("PositionX").Value), float.Parse(el2.Attribute("PositionY").Value));
+                        objE.Position = new Vector2(float.Parse(el2.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(el2.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                         objE.IsButton = bool.Parse(el2.Attribute("IsButton").Value);
                         objE.IsAnswer = bool.Parse(el2.Attribute("IsAnswer").Value);
                         // AnswerIndex is read for every element, including elements that are not
@@ -193,7 +193,7 @@ public abstract class QuestionBase
                         QuestionTypeF.TypeFElement objE = new QuestionTypeF.TypeFElement();
                         objE.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                         obj.AddPictures(e.Attribute("PictureID").Value);
-                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value), float.Parse(e.Attribute("PositionY").Value));
+                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                         objE.IsButton = bool.Parse(e.Attribute("IsButton").Value);
                         // TrueState is stored as a plain int and is not checked against any range
                         // here.
@@ -226,7 +226,7 @@ public abstract class QuestionBase
                     // is missing, the position falls back to (0,0) instead of a half-set vector.
                     if (el.Element("Element").Attribute("PicturePositionX") != null && el.Element("Element").Attribute("PicturePositionY") != null)
                     {
-                        obj.PicturePosition = new Vector2(float.Parse(el.Element("Element").Attribute("PicturePositionX").Value), float.Parse(el.Element("Element").Attribute("PicturePositionY").Value));
+                        obj.PicturePosition = new Vector2(float.Parse(el.Element("Element").Attribute("PicturePositionX").Value, CultureInfo.InvariantCulture), float.Parse(el.Element("Element").Attribute("PicturePositionY").Value, CultureInfo.InvariantCulture));
                     }
                     else
                     {
@@ -248,18 +248,18 @@ public abstract class QuestionBase
                         objP.PathIndex = int.Parse(e.Attribute("PathID").Value);
                         objP.TruePathPicture = new CleverKid.MetaSprite(e.Attribute("TruePathPictureID").Value);
                         obj.AddPictures(e.Attribute("TruePathPictureID").Value);
-                        objP.PathPosition = new Vector2(float.Parse(e.Attribute("PathPositionX").Value), float.Parse(e.Attribute("PathPositionY").Value));
+                        objP.PathPosition = new Vector2(float.Parse(e.Attribute("PathPositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PathPositionY").Value, CultureInfo.InvariantCulture));
 
                         objP.OnFinishedPicture = new CleverKid.MetaSprite(e.Attribute("OnFinishedPicture").Value);
                         obj.AddPictures(e.Attribute("OnFinishedPicture").Value);
-                        objP.FinishedPosition = new Vector2(float.Parse(e.Attribute("OnFinishedPositionX").Value), float.Parse(e.Attribute("OnFinishedPositionY").Value));
+                        objP.FinishedPosition = new Vector2(float.Parse(e.Attribute("OnFinishedPositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("OnFinishedPositionY").Value, CultureInfo.InvariantCulture));
                         foreach (XElement pe in e.Elements("PointElement"))
                         {
                             QuestionTypeG.TypeGPointElement objPe = new QuestionTypeG.TypeGPointElement();
                             objPe.PointIndex = int.Parse(pe.Attribute("PointID").Value);
                             objPe.Picture = new CleverKid.MetaSprite(pe.Attribute("PictureID").Value);
                             obj.AddPictures(pe.Attribute("PictureID").Value);
-                            objPe.Position = new Vector2(float.Parse(pe.Attribute("PositionX").Value), float.Parse(pe.Attribute("PositionY").Value));
+                            objPe.Position = new Vector2(float.Parse(pe.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(pe.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
 
                             objP.Points.Add(objPe);
                         }
@@ -286,7 +286,7 @@ public abstract class QuestionBase
                         objE.CurrentPosition = int.Parse(e.Attribute("ElementID").Value);
                         objE.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                         obj.AddPictures(e.Attribute("PictureID").Value);
-                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value), float.Parse(e.Attribute("PositionY").Value));
+                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                         objE.IsButton = bool.Parse(e.Attribute("IsButton").Value);
                         objE.TruePosition = int.Parse(e.Attribute("TruePosition").Value);
                         obj.Elements.Add(objE);
@@ -317,8 +317,8 @@ public abstract class QuestionBase
                         objE.Type = int.Parse(e.Attribute("Type").Value);
                         objE.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                         obj.AddPictures(e.Attribute("PictureID").Value);
-                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value), float.Parse(e.Attribute("PositionY").Value));
-                        objE.FinalPosition = new Vector2(float.Parse(e.Attribute("FinalPositionX").Value), float.Parse(e.Attribute("FinalPositionY").Value));
+                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
+                        objE.FinalPosition = new Vector2(float.Parse(e.Attribute("FinalPositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("FinalPositionY").Value, CultureInfo.InvariantCulture));
 
                         objE.OnTrueDragSound = new CleverKid.MetaVoice(e.Attribute("OnTrueDragSound").Value);
                         obj.AddVoices(e.Attribute("OnTrueDragSound").Value);
@@ -359,7 +359,7 @@ public abstract class QuestionBase
 
                         objE.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                         obj.AddPictures(e.Attribute("PictureID").Value);
-                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value), float.Parse(e.Attribute("PositionY").Value));
+                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                         objE.IsButton = bool.Parse(e.Attribute("IsButton").Value);
                         objE.OnClickSound = new CleverKid.MetaVoice(e.Attribute("OnClickSound").Value);
                         obj.AddVoices(e.Attribute("OnClickSound").Value);
@@ -405,7 +405,7 @@ public abstract class QuestionBase
                             // QuestionTypeO. If several Input children appear, the last one wins.
                             obj.InputObject.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                             obj.AddPictures(e.Attribute("PictureID").Value);
-                            obj.InputObject.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value), float.Parse(e.Attribute("PositionY").Value));
+                            obj.InputObject.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                             continue;
                         }
                         else
@@ -413,7 +413,7 @@ public abstract class QuestionBase
                             QuestionTypeO.ElementOType objE = new QuestionTypeO.ElementOType();
                             objE.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                             obj.AddPictures(e.Attribute("PictureID").Value);
-                            objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value), float.Parse(e.Attribute("PositionY").Value));
+                            objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                             obj.Elements.Add(objE);
                         }
                     }
@@ -442,7 +442,7 @@ public abstract class QuestionBase
                         QuestionTypeQ.TypeQElement objE = new QuestionTypeQ.TypeQElement();
                         objE.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                         obj.AddPictures(e.Attribute("PictureID").Value);
-                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value), float.Parse(e.Attribute("PositionY").Value));
+                        objE.Position = new Vector2(float.Parse(e.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                         objE.IsButton = bool.Parse(e.Attribute("IsButton").Value);
                         objE.IsAnswer = bool.Parse(e.Attribute("IsAnswer").Value);
                         objE.OnClickSound = new CleverKid.MetaVoice(e.Attribute("OnClickSound").Value);
@@ -475,7 +475,7 @@ public abstract class QuestionBase
                     // present.
                     if (el.Element("Element").Attribute("PicturePositionX") != null && el.Element("Element").Attribute("PicturePositionY") != null)
                     {
-                        obj.PicturePosition = new Vector2(float.Parse(el.Element("Element").Attribute("PicturePositionX").Value), float.Parse(el.Element("Element").Attribute("PicturePositionY").Value));
+                        obj.PicturePosition = new Vector2(float.Parse(el.Element("Element").Attribute("PicturePositionX").Value, CultureInfo.InvariantCulture), float.Parse(el.Element("Element").Attribute("PicturePositionY").Value, CultureInfo.InvariantCulture));
                     }
                     else
                     {
@@ -494,18 +494,18 @@ public abstract class QuestionBase
                         objP.PathIndex = int.Parse(e.Attribute("PathID").Value);
                         objP.TruePathPicture = new CleverKid.MetaSprite(e.Attribute("TruePathPictureID").Value);
                         obj.AddPictures(e.Attribute("TruePathPictureID").Value);
-                        objP.PathPosition = new Vector2(float.Parse(e.Attribute("PathPositionX").Value), float.Parse(e.Attribute("PathPositionY").Value));
+                        objP.PathPosition = new Vector2(float.Parse(e.Attribute("PathPositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PathPositionY").Value, CultureInfo.InvariantCulture));
 
                         objP.OnFinishedPicture = new CleverKid.MetaSprite(e.Attribute("OnFinishedPicture").Value);
                         obj.AddPictures(e.Attribute("OnFinishedPicture").Value);
-                        objP.FinishedPosition = new Vector2(float.Parse(e.Attribute("OnFinishedPositionX").Value), float.Parse(e.Attribute("OnFinishedPositionY").Value));
+                        objP.FinishedPosition = new Vector2(float.Parse(e.Attribute("OnFinishedPositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("OnFinishedPositionY").Value, CultureInfo.InvariantCulture));
                         foreach (XElement pe in e.Elements("PointElement"))
                         {
                             QuestionTypeR.TypeRPointElement objPe = new QuestionTypeR.TypeRPointElement();
                             objPe.PointIndex = int.Parse(pe.Attribute("PointID").Value);
                             objPe.Picture = new CleverKid.MetaSprite(pe.Attribute("PictureID").Value);
                             obj.AddPictures(pe.Attribute("PictureID").Value);
-                            objPe.Position = new Vector2(float.Parse(pe.Attribute("PositionX").Value), float.Parse(pe.Attribute("PositionY").Value));
+                            objPe.Position = new Vector2(float.Parse(pe.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(pe.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
 
                             objP.Points.Add(objPe);
                         }
@@ -529,10 +529,10 @@ public abstract class QuestionBase
                         QuestionTypeZ.TypeZElement objE = new QuestionTypeZ.TypeZElement();
                         objE.Picture = new CleverKid.MetaSprite(e.Attribute("PictureID").Value);
                         obj.AddPictures(e.Attribute("PictureID").Value);
-                        objE.PicturePosition = new Vector2(float.Parse(e.Attribute("PicturePositionX").Value), float.Parse(e.Attribute("PicturePositionY").Value));
+                        objE.PicturePosition = new Vector2(float.Parse(e.Attribute("PicturePositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("PicturePositionY").Value, CultureInfo.InvariantCulture));
                         objE.ButtonPicture = new CleverKid.MetaSprite(e.Attribute("ButtonPictureID").Value);
                         obj.AddPictures(e.Attribute("ButtonPictureID").Value);
-                        objE.ButtonPicturePosition = new Vector2(float.Parse(e.Attribute("ButtonPositionX").Value), float.Parse(e.Attribute("ButtonPositionY").Value));
+                        objE.ButtonPicturePosition = new Vector2(float.Parse(e.Attribute("ButtonPositionX").Value, CultureInfo.InvariantCulture), float.Parse(e.Attribute("ButtonPositionY").Value, CultureInfo.InvariantCulture));
                         // The link text is stored as given and is not validated.
                         objE.OnClickLink = e.Attribute("OnClickLink").Value;
 

@@ -110,8 +110,8 @@ public class QuestionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Checks whether the next district is already stored. If not, it fetches its state and, when
-    /// it is not downloaded, queues its resources so it may be ready when this one ends.
+    /// Checks whether the next district is already stored, then fetches its state and, when it is
+    /// not downloaded, queues its resources so it may be ready when this one ends.
     /// </summary>
     IEnumerator PrepareNextDistrictContent()
     {
@@ -128,11 +128,10 @@ public class QuestionManager : MonoBehaviour
 
         yield return Shared.DataService.CheckDistrictDownloaded(zid, NextDistrictID);
         Debug.Log("yield return Shared.DataService.CheckDistrictDownloaded(zid, NextDistrictID);");
-        if (!Shared.DataService.CheckDistrictDownloadedResult)
-        {
-            yield return Shared.DataService.GetDistrict(zid, NextDistrictID);
-            nextDistrictState = Shared.DataService.GetDistrictResult;
-        }
+        // Read in both cases: a stored district keeps its pass state, so a passed one is not
+        // opened again.
+        yield return Shared.DataService.GetDistrict(zid, NextDistrictID);
+        nextDistrictState = Shared.DataService.GetDistrictResult;
 
         // Marked Downloading right after queueing, so the state reads as in progress before the
         // first progress callback arrives.
@@ -171,9 +170,9 @@ public class QuestionManager : MonoBehaviour
         // The guard covers input for as long as the voice plays, every frame.
         ShowGaurd(VoicePlayer.isPlaying);
 
-        // GetKey is true on every held frame, so a held Back key can request the scene load more
-        // than once.
-        if (Input.GetKey(KeyCode.Escape))
+        // GetKeyDown is true on the press's frame alone, so a held Back key requests the scene
+        // load once.
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             BackToSelectDistrict();
         }

@@ -175,7 +175,8 @@ public class SelectDistrictManager : MonoBehaviour
 
     private void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
+        // GetKeyDown, so a held Back key leaves once.
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             BackToSelectZone();
         }

@@ -336,8 +336,9 @@ public class SelectZoneUI : UISystem
                 break;
         }
 
-        // Zone 0 has no lock, which is why ZoneLockEffect is indexed with index - 1.
-        if (!ZonesLock[index] && index != 0)
+        // Zone 0 has no lock, which is why ZoneLockEffect is indexed with index - 1; pages past
+        // the zones have none either.
+        if (index < Zones.Length && !ZonesLock[index] && index != 0)
         {
             // First visit after unlocking plays the unlock animation once; later visits just
             // remove the lock effect. The key is per zone, e.g. "UnlockAnimationSeen3".
@@ -421,28 +422,31 @@ public class SelectZoneUI : UISystem
         bool result = false;
         if (PSQInput.text != "")
         {
+            // Text that is not a number, or too large for an int, reads as 0, a wrong answer.
+            int answer;
+            int.TryParse(PSQInput.text, out answer);
             // Each case must stay at the same index as its question in Questions, since
             // randomnumber selects both.
             switch (randomnumber)
             {
                 case 0:
-                    if (int.Parse(PSQInput.text) == 35)
+                    if (answer == 35)
                         result = true;
                     break;
                 case 1:
-                    if (int.Parse(PSQInput.text) == 22)
+                    if (answer == 22)
                         result = true;
                     break;
                 case 2:
-                    if (int.Parse(PSQInput.text) == 12)
+                    if (answer == 12)
                         result = true;
                     break;
                 case 3:
-                    if (int.Parse(PSQInput.text) == 17)
+                    if (answer == 17)
                         result = true;
                     break;
                 case 4:
-                    if (int.Parse(PSQInput.text) == 47)
+                    if (answer == 47)
                         result = true;
                     break;
             }

@@ -101,9 +101,10 @@ public class TypeBManager : MonoBehaviour
         }
         else
         {
-            // Only the start element's destination is checked, so a pair scores only when dragged
-            // from the side that holds the DestinationElementID.
-            if (_startElement.DestinationElementID != -1 && _startElement.DestinationElementID == _endElement.ElementID)
+            // Either element may hold the pair's DestinationElementID, so a pair scores when dragged
+            // from either side.
+            if ((_startElement.DestinationElementID != -1 && _startElement.DestinationElementID == _endElement.ElementID)
+                || (_endElement.DestinationElementID != -1 && _endElement.DestinationElementID == _startElement.ElementID))
             {
                 questionlog.corrects++;
 

@@ -128,15 +128,15 @@ public class TypeGManager : MonoBehaviour
         {
             StartTouchImage.SetActive(true);
             this.StartTouchImage.GetComponent<RectTransform>().position = Input.mousePosition;
-        }
-        if (Input.GetMouseButton(0) && !WrongPointHit && !IsFinished)
-        {
-            // Tries rise on every frame the button is held, not once per stroke.
+            // Tries rise once per stroke, on the press.
             questionlog.tries++;
             if (questionlog.tries == 1)
             {
                 questionlog.timeto_firstinteract = LogSystem.GetCurrentTime();
             }
+        }
+        if (Input.GetMouseButton(0) && !WrongPointHit && !IsFinished)
+        {
             var pointerEventData = new PointerEventData(_eventsys);
             pointerEventData.position = Input.mousePosition;
             List<RaycastResult> list = new List<RaycastResult>();
@@ -299,13 +299,14 @@ public class TypeGManager : MonoBehaviour
         StartCoroutine(Co_ResetLine(0.5f));
     }
     /// <summary>
-    /// currentPointIndex is cleared at once, while the visuals and the input flags clear only after
-    /// the delay.
+    /// currentPointIndex is cleared at once, and again with the visuals and the input flags after
+    /// the delay, so a stroke begun meanwhile starts over along with what is shown.
     /// </summary>
     IEnumerator Co_ResetLine(float time)
     {
         currentPointIndex = 0;
         yield return new WaitForSeconds(time);
+        currentPointIndex = 0;
         if (currentPathIndex < Pathes.Count)
         {
             Pathes[currentPathIndex].SetState(TypeGPathElement.PathState.reset);

@@ -207,11 +207,9 @@ public class TypeIElement : MonoBehaviour , IDropHandler , IPointerEnterHandler 
 
 
 		// OnDrop is raised before OnEndDrag on the dragged object, so a hit here sets
-		// isOnSecondPos before the end-of-drag check.
+		// isOnSecondPos before the end-of-drag check; a wrong drop is counted there, once.
 		if (dragElement.IsTrueAnswer (ElementID))
 			dragElement.TrueAnswer ();
-		else
-			dragElement.WrongAnswer();
        
     }
 

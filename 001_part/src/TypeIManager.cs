@@ -77,14 +77,14 @@ public class TypeIManager : MonoBehaviour  {
 	{
 		int correctAnsweredElement = 0;
 		int totalnumber = 0;
+		// Each check follows one correct placement, so corrects goes up by one.
+		questionlog.corrects += 1;
 
 		for (int i = 0; i < elements.Count; i++)
 		{
-			// Only draggables that have a target count toward completion. corrects goes up by the
-			// number of such elements on every check.
+			// Only draggables that have a target count toward completion.
 			if (elements[i].Type == TypeIElement.TypeIElementType.Dragable && elements[i].DropableObject != null)
 			{
-				questionlog.corrects += 1;
 				totalnumber++;
 				if (elements [i].isOnSecondPos)
 					correctAnsweredElement++;

@@ -116,15 +116,16 @@ public class TypeRManager : MonoBehaviour
             return;
         }
 
-        // Runs every frame the button is held, so tries counts held frames rather than separate
-        // strokes.
         if (Input.GetMouseButton(0) && !WrongPointHit && !IsFinished)
         {
-            // LOG
-            questionlog.tries++;
-            if (questionlog.tries == 1)
-            {	// first interaction
-                questionlog.timeto_firstinteract = LogSystem.GetCurrentTime();
+            // LOG: tries rise once per stroke, on the press.
+            if (Input.GetMouseButtonDown(0))
+            {
+                questionlog.tries++;
+                if (questionlog.tries == 1)
+                {	// first interaction
+                    questionlog.timeto_firstinteract = LogSystem.GetCurrentTime();
+                }
             }
             // LOG-END
 
@@ -318,9 +319,11 @@ public class TypeRManager : MonoBehaviour
     IEnumerator<WaitForSeconds> Co_ResetLine(float time)
     {
         // The point index is zeroed at once, while the visual reset and input unblock wait 0.5 s
-        // so the feedback stays visible.
+        // so the feedback stays visible; it is zeroed again then, so a stroke begun meanwhile
+        // starts over along with what is shown.
         currentPointIndex = 0;
         yield return new WaitForSeconds(time);
+        currentPointIndex = 0;
 
         // Skipped once every path is passed, because the index is then past the end of the list.
         if (currentPathIndex < Pathes.Count)

@@ -426,7 +426,7 @@ public static class WebDataService
                 client.BaseAddress = new Uri(serverAddress);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                HttpResponseMessage response = client.GetAsync("CleverKidAccount/Account/SignUp?TellNumber="+tellnumber+"&ChildName="+name+"&ChildFamilyName="+family+"&Gender="+ gender.ToString()+ "&Birthdate="+birthdate.ToString("yyyy-MM-dd")).Result;
+                HttpResponseMessage response = client.GetAsync("CleverKidAccount/Account/SignUp?TellNumber="+tellnumber+"&ChildName="+Uri.EscapeDataString(name)+"&ChildFamilyName="+Uri.EscapeDataString(family)+"&Gender="+ gender.ToString()+ "&Birthdate="+birthdate.ToString("yyyy-MM-dd")).Result;
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -439,9 +439,9 @@ public static class WebDataService
                         UCID = info.UCID,
                         BirthDate = birthdate,
                         Age = age,
-                        ChildFamilyName = "",
+                        ChildFamilyName = family,
                         ChildGender = gender,
-                        ChildName = "",
+                        ChildName = name,
                         TellNumber = tellnumber,
                         FirstTime = true
                     };
@@ -584,7 +584,7 @@ public static class WebDataService
         {
             using (var client = new HttpClient())
             {
-                string request = "CleverKidAccount/Account/UpdateUserParentExtraInfo?UPID="+upid+"&NameMother="+ mothername +"&NameFather="+ fathername +"&AddressString="+ address+ "&EducationMother="+ mothereducation +"&EducationFather="+ fathereducation +"&ReportingMethod="+ reportmethod +"&ReportingPeriod="+ reportperiod +"&ReportingType="+ reporttype + "&BirthDateMother=" + new DateTime(motherbirthdate, 1, 1).ToString("yyyy-MM-dd") + "&BirthDateFatehr=" + new DateTime(fatherbirthdate, 1, 1).ToString("yyyy-MM-dd");
+                string request = "CleverKidAccount/Account/UpdateUserParentExtraInfo?UPID="+upid+"&NameMother="+ Uri.EscapeDataString(mothername) +"&NameFather="+ Uri.EscapeDataString(fathername) +"&AddressString="+ Uri.EscapeDataString(address)+ "&EducationMother="+ Uri.EscapeDataString(mothereducation) +"&EducationFather="+ Uri.EscapeDataString(fathereducation) +"&ReportingMethod="+ reportmethod +"&ReportingPeriod="+ reportperiod +"&ReportingType="+ reporttype + "&BirthDateMother=" + new DateTime(motherbirthdate, 1, 1).ToString("yyyy-MM-dd") + "&BirthDateFatehr=" + new DateTime(fatherbirthdate, 1, 1).ToString("yyyy-MM-dd");
                 client.BaseAddress = new Uri(serverAddress);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Globalization;
+using System.Threading;
 using CleverKid;
 using UnityEngine;
 using Xunit;
@@ -42,6 +44,16 @@ public class DataLayerTests
         Assert.Null(QuestionBase.ParseXML("<Question QType=\"a\" QID=\"1\" />"));
         var sizes = QuestionBase.ParseResourcesSizeXML("<ResourcesSize><File name=\"GP10PC01\" size=\"5\"/><File name=\"GP10PC01\" size=\"9\"/></ResourcesSize>");
         Assert.Equal(5, sizes["GP10PC01"]);
+
+        // A device in the Persian locale (decimal separator "/") reads dotted positions as written.
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("fa-IR");
+        try
+        {
+            var a = (QuestionTypeA)QuestionBase.ParseXML(Bank.Questions().First(r => r.OriginalID == "100A01").XML.Replace("PositionX=\"-400\"", "PositionX=\"-400.5\""));
+            Assert.Equal(-400.5f, a.Elements[0].Position.x);
+        }
+        finally { Thread.CurrentThread.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -61,7 +61,8 @@ public class ParentSceneTests
         p.Do("click Canvas/SQPage/Check");
         Assert.True(p.Sees("Canvas/InvalidParentQuestionDialog", "Start!"));
         Assert.True(p.Sees("Canvas/InvalidParentQuestionDialog/Text", Fixed("برای ورود پاسخ سوال را وارد کنید")));
-        p.Do("type Canvas/SQPage/Answer " + (int.Parse(sum) + 1));
+        // A wrong answer, too large for an int.
+        p.Do("type Canvas/SQPage/Answer 99999999999");
         p.Do("click Canvas/SQPage/Check");
         Assert.True(p.Sees("Canvas/InvalidParentQuestionDialog/Text", Fixed("پاسخ صحیح نمی باشد")));
         Assert.True(p.Sees("Canvas/SQPage"));
@@ -123,6 +124,7 @@ public class ParentSceneTests
         p.Do("click Canvas/SignUpPage/SignUp");
         p.Until(() => p.Sees("Canvas/ActivationPage"));
         Assert.NotNull(Bank.Server.LastCode(number));
+        Assert.Equal("علی", CleverKid.Shared.UserData.ChildName);
         CountsDown(p);
     }
 

@@ -108,6 +108,15 @@ public class SelectDistrictSceneTests
             .SelectMany(q => QuestionBase.ParseResourcesSizeXML(q.ResourcesSize)).ToList();
         Assert.Equal(18, expected.Select(f => f.Key).Distinct().Count());
         foreach (var f in expected) Assert.Equal(f.Value, new FileInfo(LocalDataService.GetFilePath(f.Key)).Length);
+
+        // Two requests in one frame, as the next-district prefetch and a tap can make: each district is downloaded once.
+        var finished = new List<int>();
+        ShowDowloadingProgressFunc progress = (zid, did, title, index, received, total, count) => { lock (finished) if (title != "Downloading") finished.Add(did); };
+        Shared.DataService.ADDDownloadDistrictResources(0, 1, progress);
+        Shared.DataService.ADDDownloadDistrictResources(0, 2, progress);
+        p.Until(() => DataService.downloadQueue.Count == 0 && LocalDataService.DBGetDistrict(0, 2).IsDownloaded);
+        p.Do("wait 1");
+        lock (finished) Assert.Equal(new[] { 1, 2 }, finished);
     }
 
     [Fact]

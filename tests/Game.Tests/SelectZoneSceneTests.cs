@@ -69,7 +69,7 @@ public class SelectZoneSceneTests
     {
         var p = Start();
         p.Do("click " + UI + "SettingBttn");
-        p.Do("type Canvas/PSQPage/PSQInput 0");
+        p.Do("type Canvas/PSQPage/PSQInput 99999999999");
         p.Do("click Canvas/PSQPage/PSQBttn");
         Assert.True(p.Sees("Canvas/PSQPage/InvalidPSQError", "Start!"));
         Assert.False(p.Sees(Settings));

@@ -9,8 +9,8 @@ using Xunit;
 public class ShowQuestionSceneTests
 {
     /// <summary>A signed-in player whose district's files are downloaded, opened as SelectDistrict opens it.
-    /// With a question id, that bank question alone makes up the zone's last district, 4.</summary>
-    static Play Open(int zid, int did, string only = null, Action seed = null)
+    /// With a question id, that bank question alone makes up the zone's last district, 4. A passed district is marked so before.</summary>
+    static Play Open(int zid, int did, string only = null, Action seed = null, int passed = -1)
     {
         var p = new Play(seed: () =>
         {
@@ -33,6 +33,7 @@ public class ShowQuestionSceneTests
         p.Until(() => p.Sees("SceneTransition/Loader", "End!"));
         Assert.True(LocalDataService.DBUpdateProgress(zid, did));
         Shared.SelectedZoneID = zid;
+        if (passed >= 0) LocalDataService.DBSetDistrictPass(zid, passed);
         Shared.SelectedDistrictID = did;
         Shared.LastDistrictIndex = Shared.Zones[zid].Districts.Count - 1;
         Shared.SceneLoader.Load("ShowQuestion");
@@ -70,11 +71,28 @@ public class ShowQuestionSceneTests
     [Fact]
     public void InfoPageButtonMovesOnAndTheLastDistrictEndsOnTheMap()
     {
-        var p = Open(0, 4, "100Z01");
+        // The district also holds a question of a type this version does not know: the others still play.
+        var p = Open(0, 4, "100Z01", () => LocalDataService.DBAddQuestions(new List<Question> {
+            new Question { QID = 2000, ZID = 0, DID = 4, Arrange = 2, OriginalID = "100N01", XML = "<Question QType=\"N\" QID=\"100N01\" />", ResourcesSize = "<ResourcesSize />" } }));
         Tap(p, "QuestionManager/TypeZManager/typeZElement/Button");
         p.Until(() => LocalDataService.DBGetDistrictState(0, 4, -1) == PassState.Pass && p.Sees("SceneTransition/Loader", "End!"));
         Assert.Equal(4, Shared.SelectedDistrictID);
         Assert.Empty(LocalDataService.GetQuestionLogs());
+    }
+
+    [Fact]
+    public void AStoredNextDistrictAlreadyPassedIsNotOpenedAgain()
+    {
+        // District 5, a copy of the info page with its files on disk, is passed.
+        var p = Open(0, 4, "100Z01", () =>
+        {
+            var q = Bank.Questions().First(x => x.OriginalID == "100Z01");
+            q.QID += 2000; q.DID = 5;
+            LocalDataService.DBAddQuestions(new List<Question> { q });
+        }, passed: 5);
+        Tap(p, "QuestionManager/TypeZManager/typeZElement/Button");
+        p.Until(() => p.Scene == "SelectDistrict");
+        Assert.Equal(PassState.Pass, LocalDataService.DBGetDistrictState(0, 4, -1));
     }
 
     [Fact]
@@ -146,17 +164,25 @@ public class ShowQuestionSceneTests
         Drag(p, "QuestionManager/TypeBManager/typeBElement[0]", "QuestionManager/TypeBManager/typeBElement[3]");
         Drag(p, "QuestionManager/TypeBManager/typeBElement[0]", "QuestionManager/TypeBManager/typeBElement[2]");
         Assert.True(p.Sees("Canvas/QuestionManager/TypeBManager/Line(Clone)"));
-        Drag(p, "QuestionManager/TypeBManager/typeBElement[1]", "QuestionManager/TypeBManager/typeBElement[3]");
+        // The second pair is dragged from its other side.
+        Drag(p, "QuestionManager/TypeBManager/typeBElement[3]", "QuestionManager/TypeBManager/typeBElement[1]");
         Stored(p, "101B01", 1);
     }
 
     [Fact]
     public void TypeIDragPicturesOntoTheirTargets()
     {
-        var p = Open(0, 4, "101I01");
+        // The plain picture is made a second target, a wrong one for the draggable: a drop on it is one fail.
+        var p = Open(0, 4, "101I01", () =>
+        {
+            var q = LocalDataService.DBGetQuestionsByDistrict(0, 4).Single();
+            q.XML = q.XML.Replace(" Type=\"0\"", " Type=\"2\"");
+            LocalDataService.DBAddQuestions(new List<Question> { q });
+        });
         Drag(p, "QuestionManager/TypeIManager/typeIElement[1]", "QuestionManager/TypeIManager/typeIElement[2]");
-        Assert.True(p.Sees("Canvas/QuestionManager/TypeIManager/typeIElement[1]", "(560,540"));
-        Drag(p, "QuestionManager/TypeIManager/typeIElement[1]", "QuestionManager/TypeIManager/typeIElement[0]");
+        // Back at its start, now the manager's last child.
+        Assert.True(p.Sees("Canvas/QuestionManager/TypeIManager/typeIElement[2]", "(560,540"));
+        Drag(p, "QuestionManager/TypeIManager/typeIElement[2]", "QuestionManager/TypeIManager/typeIElement[0]");
         Stored(p, "101I01", 1);
     }
 
@@ -173,8 +199,12 @@ public class ShowQuestionSceneTests
     public void TypeGTraceEachPathThroughItsPoints()
     {
         var p = Open(0, 4, "102G01");
+        // A stroke begun while the last release's reset is pending starts over with it: after the
+        // reset, the second point is out of order, one more fail.
+        Ready(p, "QuestionManager/TypeGManager/PointsObject/Point[0]");
+        foreach (var c in new[] { "press 800 690", "release", "press 710 690", "move 900 690", "wait 1", "move 1210 690", "release", "wait 1" }) p.Do(c);
         Trace(p, "TypeGManager", 690, 390);
-        Stored(p, "102G01", 1);
+        Stored(p, "102G01", 2);
     }
 
     [Fact]
@@ -222,5 +252,12 @@ public class ShowQuestionSceneTests
         p.Do("resume");
         p.Until(() => Bank.Server.AnswerLogs.Any(l => l.OrginalQID == "100A01" && l.FailNumber == 1));
         p.Until(() => LocalDataService.GetQuestionLogs().Select(l => l.QID).SequenceEqual(Enumerable.Range(1, 10)));
+
+        // A record kept while a commit stores the earlier ones stays for the next commit.
+        LogSystem.SetAnswerLog(new LogSystem.QLog(0) { qid = 1 });
+        Shared.DataService.StartCoroutine(LogSystem.CommitLogs());
+        LogSystem.SetAnswerLog(new LogSystem.QLog(0) { qid = 2 });
+        p.Until(() => LogSystem.questionLogs.All(l => l.qid != 1));
+        Assert.Equal(2, LogSystem.questionLogs.Single().qid);
     }
 }
