@@ -72,11 +72,15 @@ namespace UnityPersianSupport
 
                     for (int i = 1; i < words.Length; i++)
                     {
-                        // The height is measured on the line so far. A rise in preferredHeight
-                        // after adding the word means the line wrapped in the label, so the line
-                        // is closed before this word.
-                        text.text = tempLine;
-                        text.Rebuild(CanvasUpdate.Prelayout);
+                        // The height is measured on the line so far, which the label already
+                        // holds unless the line just began. A rise in preferredHeight after adding
+                        // the word means the line wrapped in the label, so the line is closed
+                        // before this word.
+                        if (text.text != tempLine)
+                        {
+                            text.text = tempLine;
+                            text.Rebuild(CanvasUpdate.Prelayout);
+                        }
                         float lastHeight = text.preferredHeight;
 
                         text.text = FixText(words[i]) + " " + tempLine;
