@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityPersianSupport;
 using Xunit;
 
-/// <summary>J33 Persian text and J36 scene helpers, through their places in the Player's scenes.</summary>
+/// <summary>Persian text and scene helpers, through their places in the Player's scenes.</summary>
 public class HelpersTests
 {
     /// <summary>A static label as the scenes have them: PersianTextFixer shapes it when it starts.</summary>

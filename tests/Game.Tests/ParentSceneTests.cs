@@ -3,7 +3,7 @@ using System.Linq;
 using UnityPersianSupport;
 using Xunit;
 
-/// <summary>The ParentScene's jobs (J2–J8, J33, J34), played through the Player against the server stand-in.</summary>
+/// <summary>The ParentScene, played through the Player against the server stand-in.</summary>
 public class ParentSceneTests
 {
     const string Known = "09121234567";

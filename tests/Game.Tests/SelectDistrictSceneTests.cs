@@ -5,7 +5,7 @@ using CleverKid;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J14–J16 through the Player's SelectDistrict scene, zone 0 (districts 0–3), reached as the zone tap does.</summary>
+/// <summary>The Player's SelectDistrict scene, zone 0 (districts 0–3), reached as the zone tap does.</summary>
 public class SelectDistrictSceneTests
 {
     static string Place(int did) => "Canvas/ScrollView/Content/Map0/Districts/PlaceHolder (" + did + ")";

@@ -4,7 +4,7 @@ using System.Linq;
 using CleverKid;
 using Xunit;
 
-/// <summary>Jobs J9-J13: the SelectZone scene played through the Player.</summary>
+/// <summary>The SelectZone scene played through the Player.</summary>
 public class SelectZoneSceneTests
 {
     const string Zones = "Canvas/SelectZonePage/PageSwiper/", UI = "Canvas/SelectZonePage/SelectZonePageUI/", Settings = "Canvas/SettingMainPage";

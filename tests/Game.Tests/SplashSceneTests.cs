@@ -3,7 +3,7 @@ using CleverKid;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1 start-up and J35 scene transitions, played through the Player.</summary>
+/// <summary>Start-up and scene transitions, played through the Player.</summary>
 public class SplashSceneTests
 {
     [Fact]
