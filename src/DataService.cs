@@ -102,8 +102,8 @@ public class DataService : MonoBehaviour
         {
             // The keys are copied first because the loop writes back into the same dictionary, and
             // changing a dictionary while enumerating its keys would throw.
-            var te = new List<string>(GetQuestionsByDistrictResult[i].Pictures.Keys);
-            foreach (var resource in te)
+            var pictureKeys = new List<string>(GetQuestionsByDistrictResult[i].Pictures.Keys);
+            foreach (var resource in pictureKeys)
             {
                 // Yields once per picture so that a district with many pictures is spread over
                 // several frames.
@@ -134,8 +134,8 @@ public class DataService : MonoBehaviour
                     }
                 }
             }
-            var tr = new List<string>(GetQuestionsByDistrictResult[i].Voices.Keys);
-            foreach (var resource in tr)
+            var voiceKeys = new List<string>(GetQuestionsByDistrictResult[i].Voices.Keys);
+            foreach (var resource in voiceKeys)
             {
                 if (LocalDataService.IsVoiceName(resource))
                 {
@@ -244,20 +244,20 @@ public class DataService : MonoBehaviour
         }
         for (int i = 0; i < districts.Count; i++)
         {
-            var temp = new DistrictState();
+            var state = new DistrictState();
             // Tests the list index, not the DID, so this matches the placeholders only when zone
             // 4's sorted DIDs line up with their indices.
             if (zid == 4 && i >= 18 && i <= 19)
             {
-                temp.passState = PassState.NotPass;
-                temp.downloadState = DownloadState.NotDownloaded;
+                state.passState = PassState.NotPass;
+                state.downloadState = DownloadState.NotDownloaded;
             }
             else
             {
-                temp.passState = LocalDataService.DBGetDistrictState(zid, districts[i].DID, currentPos);
-                temp.downloadState = districts[i].IsDownloaded ? DownloadState.Downloaded : DownloadState.NotDownloaded;
+                state.passState = LocalDataService.DBGetDistrictState(zid, districts[i].DID, currentPos);
+                state.downloadState = districts[i].IsDownloaded ? DownloadState.Downloaded : DownloadState.NotDownloaded;
             }
-            result.Add(temp);
+            result.Add(state);
         }
         GetDistrictsResult = result;
         return result;
@@ -329,7 +329,7 @@ public class DataService : MonoBehaviour
         });
         f.BeginInvoke(delegate (IAsyncResult asyncResult)
         {
-            var result = (bool)f.EndInvoke(asyncResult);
+            f.EndInvoke(asyncResult);
             waiting = false;
         }, null);
         yield return new WaitWhile(() => waiting);
@@ -383,24 +383,22 @@ public class DataService : MonoBehaviour
         Dictionary<string, long> resources = new Dictionary<string, long>();
         for (int i = 0; i < questions.Count; i++)
         {
-            var temp = QuestionBase.ParseResourcesSizeXML(questions[i].ResourcesSize);
-            for (int j = 0; j < temp.Count; j++)
+            var fileSizes = QuestionBase.ParseResourcesSizeXML(questions[i].ResourcesSize);
+            for (int j = 0; j < fileSizes.Count; j++)
             {
                 // Files shared by several questions are counted and downloaded only once; the
                 // first size seen is the one kept.
-                if (!resources.ContainsKey(temp.ElementAt(j).Key))
+                if (!resources.ContainsKey(fileSizes.ElementAt(j).Key))
                 {
-                    resources.Add(temp.ElementAt(j).Key, temp.ElementAt(j).Value);
+                    resources.Add(fileSizes.ElementAt(j).Key, fileSizes.ElementAt(j).Value);
                 }
             }
         }
-        var totalSize = 0L;
-        var totalDownloaded = 0L;
-        // Despite its name, totalDownloaded holds the total size of all resources, and it is used
-        // as the denominator of the progress figure.
+        var downloadedBytes = 0L;
+        var totalBytes = 0L;
         for (int i = 0; i < resources.Count; i++)
         {
-            totalDownloaded += resources.ElementAt(i).Value;
+            totalBytes += resources.ElementAt(i).Value;
         }
         for (int i = 0; i < resources.Count; i++)
         {
@@ -418,7 +416,7 @@ public class DataService : MonoBehaviour
                         {
                             // Progress is bytes of finished files plus the current file's bytes so
                             // far; both are cast to int, so totals above int.MaxValue would wrap.
-                            download.progressFunction(download.zid, download.did, "Downloading", i, (int)(d + totalSize), (int)totalDownloaded, resources.Count);
+                            download.progressFunction(download.zid, download.did, "Downloading", i, (int)(d + downloadedBytes), (int)totalBytes, resources.Count);
                             Thread.Sleep(100);
                         }
                     }
@@ -444,15 +442,15 @@ public class DataService : MonoBehaviour
                     }
                     StartNextDownload();
                     LocalDataService.DBUpdateProgress(download.zid, download.did);
-                    download.progressFunction(download.zid, download.did, "Error", resources.Count, (int)totalDownloaded, (int)totalDownloaded, resources.Count);
+                    download.progressFunction(download.zid, download.did, "Error", resources.Count, (int)totalBytes, (int)totalBytes, resources.Count);
                     return;
                 }
                 // Only files downloaded in this run are added; files already on disk are left out
                 // of the running total.
-                totalSize += resources.ElementAt(i).Value;
+                downloadedBytes += resources.ElementAt(i).Value;
             }
         }
-        download.progressFunction(download.zid, download.did, "Download Finished", resources.Count, (int)totalDownloaded, (int)totalDownloaded, resources.Count);
+        download.progressFunction(download.zid, download.did, "Download Finished", resources.Count, (int)totalBytes, (int)totalBytes, resources.Count);
         lock (downloadQueue)
         {
             IsDownloading = false;
@@ -468,13 +466,13 @@ public class DataService : MonoBehaviour
     /// </summary>
     public void ADDDownloadDistrictResources(int zid, int did, ShowDowloadingProgressFunc showProgFunc)
     {
-        DownloadDistrict temp = new DownloadDistrict
+        DownloadDistrict download = new DownloadDistrict
         {
             zid = zid,
             did = did,
             progressFunction = showProgFunc
         };
-        lock (downloadQueue) downloadQueue.Enqueue(temp);
+        lock (downloadQueue) downloadQueue.Enqueue(download);
         StartNextDownload();
     }
 
@@ -569,26 +567,24 @@ public class DataService : MonoBehaviour
         {
             try
             {
-                List<int> saveResult = new List<int>();
-                List<UserAccount> user = new List<UserAccount>();
-                user = LocalDataService.GetUser();
+                List<int> notSaved = new List<int>();
+                List<UserAccount> user = LocalDataService.GetUser();
                 if (user.Count == 0)
                 {
                     Debug.Log("Problem in getting users data!!");
                     return false;
                 }
-                List<QuestionLogs> log = new List<QuestionLogs>();
-                log = LocalDataService.GetQuestionLogs();
+                List<QuestionLogs> log = LocalDataService.GetQuestionLogs();
                 if (log.Count > 0)
                 {
                     Debug.Log("Sending User Logs...");
                     Debug.Log("Logs Count: " + log.Count);
                     ResAns res = WebDataService.SendUserAnswerLog(log , user[0].UPID, user[0].UCID);
                     Debug.Log("Sending log finished");
-                    saveResult = res.NotSaved;
+                    notSaved = res.NotSaved;
                     // A null NotSaved list with no error means every log was accepted, so all
                     // local logs are cleared.
-                    if (res.HasError != true && saveResult == null)
+                    if (res.HasError != true && notSaved == null)
                     {
                         Debug.Log("Logs sent successfully!");
                         if (LocalDataService.GetQuestionLogs().Count > 0)
@@ -597,12 +593,12 @@ public class DataService : MonoBehaviour
                         }
                         return true;
                     }
-                    else if (saveResult != null)
+                    else if (notSaved != null)
                     {
-                        Debug.Log("Not saved logs count:" + saveResult.Count);
+                        Debug.Log("Not saved logs count:" + notSaved.Count);
                         for (int i = log.Count - 1; i >= 0; i--)
                         {
-                            if (saveResult.Contains(log[i].LogID))
+                            if (notSaved.Contains(log[i].LogID))
                             {
                                 log.Remove(log[i]);
                             }
@@ -691,8 +687,7 @@ public class DataService : MonoBehaviour
                 {
                     // The time comes from the HTTP Date header, which is in RFC 1123 format and
                     // always in GMT, so it is parsed as UTC.
-                    var khar = DateTime.ParseExact(response.Headers["date"], "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeUniversal);
-                    return khar ;
+                    return DateTime.ParseExact(response.Headers["date"], "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeUniversal);
                 }
             }
             catch (System.Exception ex)

@@ -169,8 +169,7 @@ public class DistrictHandler : MonoBehaviour
         if (!CleverKid.Shared.DataService.CheckDistrictDownloadedResult)
         {
             yield return CleverKid.Shared.DataService.GetDistrict(zoneId, index);
-            CleverKid.DistrictState _state = CleverKid.Shared.DataService.GetDistrictResult;
-            SetState(_state);
+            SetState(CleverKid.Shared.DataService.GetDistrictResult);
         }
 
         // Clicks in the Downloading state return early; any state other than these two selects the

@@ -240,15 +240,13 @@ public static class LocalDataService
 
             var searchData = qidsByDownloaded.Where(x => thisItemQids.Contains(x.QID)).ToList();
 
-            var agreement = false;
+            var allDownloaded = false;
             if (searchData.Count != 0)
             {
-                agreement = searchData.TrueForAll(x => x.IsDownload);
+                allDownloaded = searchData.TrueForAll(x => x.IsDownload);
             }
 
-            var districtData = new DistrictProgress(item.ZID, item.DID, agreement, thisItemQids);
-
-            districts.Add(districtData);
+            districts.Add(new DistrictProgress(item.ZID, item.DID, allDownloaded, thisItemQids));
         }
 
         // All rows are cleared before inserting, so districts that no longer have questions
@@ -329,8 +327,8 @@ public static class LocalDataService
         // In zone 4, districts 18 and 19 are hidden from the list but still stored.
         if (zid == 4)
         {
-            var removeTheseSchools = districts.Where((x) => x.DID >= 18 && x.DID <= 19);
-            districts = districts.Except(removeTheseSchools).ToList();
+            var hiddenDistricts = districts.Where((x) => x.DID >= 18 && x.DID <= 19);
+            districts = districts.Except(hiddenDistricts).ToList();
         }
 
         return districts;
@@ -486,7 +484,7 @@ public static class LocalDataService
 
     public static void InitialDistrictPassStates()
     {
-        var lista = new List<DistrictPassState>();
+        var passStates = new List<DistrictPassState>();
         // Reads questions, so pass states built before questions are stored will be missing
         // districts; InitialDistrictState only builds them when the table is empty.
         var zones = DBGetLevelsData();
@@ -501,12 +499,12 @@ public static class LocalDataService
             }
             for (int j = 0; j < length; j++)
             {
-                lista.Add(new DistrictPassState(i, j, false));
+                passStates.Add(new DistrictPassState(i, j, false));
             }
 
         }
 
-        _connection.InsertAll(lista, "OR REPLACE");
+        _connection.InsertAll(passStates, "OR REPLACE");
     }
 
     public static int GetZoneDPSCount(int zid)

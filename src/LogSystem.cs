@@ -104,8 +104,7 @@ public static class LogSystem
     {
         TimeSpan currenttime = GetCurrentTime();
 
-        TimeSpan diff = new TimeSpan(currenttime.Hours - questiontime.Hours, currenttime.Minutes - questiontime.Minutes, currenttime.Seconds - questiontime.Seconds);
-        return diff;
+        return new TimeSpan(currenttime.Hours - questiontime.Hours, currenttime.Minutes - questiontime.Minutes, currenttime.Seconds - questiontime.Seconds);
     }
 
 }

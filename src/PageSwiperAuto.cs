@@ -215,8 +215,7 @@ public class PageSwiperAuto : MonoBehaviour, IDragHandler, IEndDragHandler
                 CurrentPage = NextPage;
                 CurrentPage.localPosition = new Vector3(0, CurrentPage.localPosition.y, CurrentPage.localPosition.z);
             }
-            Vector3 windowlineposition = transform.root.position;
-            StartCoroutine(SmoothMove(transform.position, windowlineposition, Easing));
+            StartCoroutine(SmoothMove(transform.position, transform.root.position, Easing));
 
             // The index is recovered by searching Pages for the new current page, which keeps it
             // correct after wrapping or a jump from GotoPage.
@@ -254,8 +253,7 @@ public class PageSwiperAuto : MonoBehaviour, IDragHandler, IEndDragHandler
                 CurrentPage = PrevPage;
                 CurrentPage.localPosition = new Vector3(0,  CurrentPage.localPosition.y, CurrentPage.localPosition.z);
             }
-            Vector3 windowlineposition = transform.root.position;
-            StartCoroutine(SmoothMove(transform.position, windowlineposition, Easing));
+            StartCoroutine(SmoothMove(transform.position, transform.root.position, Easing));
 
             for (int i = 0; i <= Pages.Length - 1; i++)
             {
@@ -284,7 +282,7 @@ public class PageSwiperAuto : MonoBehaviour, IDragHandler, IEndDragHandler
     {
         if (targetPageIndex >= 0 && targetPageIndex <= LastPageIndex)
         {
-            Vector3 windowlineposition = transform.root.position;
+            Vector3 rootPosition = transform.root.position;
             if (targetPageIndex > pIndex)
             {
                 NextPage = Pages[targetPageIndex];
@@ -299,7 +297,7 @@ public class PageSwiperAuto : MonoBehaviour, IDragHandler, IEndDragHandler
             {
                 OnPageUpdatedEvent.Invoke();
             }
-            StartCoroutine(SmoothMove(transform.position, windowlineposition, Easing));
+            StartCoroutine(SmoothMove(transform.position, rootPosition, Easing));
         }
         else GotoPage(0);
     }

@@ -93,8 +93,8 @@ public class ParentSceneManager : MonoBehaviour
         {
             // Seconds left is ResendTime minus the elapsed time. For example, after 45 s the
             // display reads 75 s, or 01:15.
-            float nowTime = ParentSceneManager.ResendTime - timer.GetCurentTime();
-            if (nowTime > 0)
+            float secondsLeft = ParentSceneManager.ResendTime - timer.GetCurentTime();
+            if (secondsLeft > 0)
             {
                 if (ResendButton.IsInteractable())
                 {
@@ -106,14 +106,14 @@ public class ParentSceneManager : MonoBehaviour
                 // The timer is stopped once it reaches zero, so the display is written one last
                 // time as 00:00 and Update then stops touching the button.
                 timer.StopTimer();
-                nowTime = 0;
+                secondsLeft = 0;
                 if (!ResendButton.IsInteractable())
                 {
                     ResendButton.interactable = true;
                 }
             }
 
-            UIController.TimerText.text = timer.GetFormattedTime(nowTime, Timer.FormatMode.MM_SS);
+            UIController.TimerText.text = timer.GetFormattedTime(secondsLeft, Timer.FormatMode.MM_SS);
         }
     }
 
@@ -369,12 +369,8 @@ public class ParentSceneManager : MonoBehaviour
     {
         // Needs UserData set by a successful sign-in or sign-up, because its UPID is read here.
         yield return CleverKid.Shared.DataService.CheckUserSubscriptionStatus(CleverKid.Shared.UserData.UPID);
-        var result = CleverKid.Shared.DataService.UserSubscriptionResult;
-
 
         CleverKid.Shared.DataService.SyncUserSubVersion();
-
-        var version = CleverKid.Shared.DataService.SyncUserSubVersionResult;
 
         // The zone selection scene is loaded regardless of the subscription result.
         CleverKid.Shared.SceneLoader.Load("SelectZone");

@@ -7,7 +7,7 @@ using UnityEngine;
 public class PersianTextFixer : MonoBehaviour {
     [ContextMenu("FixText")]
     void Start () {
-        var old = gameObject.GetComponent<UnityEngine.UI.Text>();
-        old.text = UnityPersianSupport.PersianFixer.FixText(old.text, false);
+        var label = gameObject.GetComponent<UnityEngine.UI.Text>();
+        label.text = UnityPersianSupport.PersianFixer.FixText(label.text, false);
     }
 }

@@ -72,16 +72,16 @@ public abstract class QuestionBase
         {
             case CleverKid.QuestionType.TypeA:
                 {
-                    QuestionTypeA TypeAElements = new QuestionTypeA();
-                    TypeAElements.OriginalQID = el.Attribute("QID").Value;
+                    QuestionTypeA obj = new QuestionTypeA();
+                    obj.OriginalQID = el.Attribute("QID").Value;
 
-                    TypeAElements.Type = CleverKid.QuestionType.TypeA;
-                    TypeAElements.QuestionSound = new CleverKid.MetaVoice(el.Attribute("QSoundID").Value);
-                    TypeAElements.AddVoices(el.Attribute("QSoundID").Value);
-                    TypeAElements.TrueAnswer = new CleverKid.MetaVoice(el.Attribute("QTrueAnswerSoundID").Value);
-                    TypeAElements.AddVoices(el.Attribute("QTrueAnswerSoundID").Value);
-                    TypeAElements.WrongAnswer = new CleverKid.MetaVoice(el.Attribute("QWrongAnswerSoundID").Value);
-                    TypeAElements.AddVoices(el.Attribute("QWrongAnswerSoundID").Value);
+                    obj.Type = CleverKid.QuestionType.TypeA;
+                    obj.QuestionSound = new CleverKid.MetaVoice(el.Attribute("QSoundID").Value);
+                    obj.AddVoices(el.Attribute("QSoundID").Value);
+                    obj.TrueAnswer = new CleverKid.MetaVoice(el.Attribute("QTrueAnswerSoundID").Value);
+                    obj.AddVoices(el.Attribute("QTrueAnswerSoundID").Value);
+                    obj.WrongAnswer = new CleverKid.MetaVoice(el.Attribute("QWrongAnswerSoundID").Value);
+                    obj.AddVoices(el.Attribute("QWrongAnswerSoundID").Value);
 
 
                     // Every child element is treated as a button element whatever its tag, so an
@@ -91,7 +91,7 @@ public abstract class QuestionBase
                         QuestionTypeA.TypeAElement objE = new QuestionTypeA.TypeAElement();
 
                         objE.Picture = new CleverKid.MetaSprite(el2.Attribute("PictureID").Value);
-                        TypeAElements.AddPictures(el2.Attribute("PictureID").Value);
+                        obj.AddPictures(el2.Attribute("PictureID").Value);
                         // Positions are read with the invariant culture, so "1.5" means the same on a
                         // device whose locale writes a comma as the decimal separator.
                         objE.Position = new Vector2(float.Parse(el2.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(el2.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
@@ -100,14 +100,14 @@ public abstract class QuestionBase
                         objE.IsButton = bool.Parse(el2.Attribute("IsButton").Value);
                         objE.IsAnswer = bool.Parse(el2.Attribute("IsAnswer").Value);
                         objE.OnClickSound = new CleverKid.MetaVoice(el2.Attribute("OnClickSound").Value);
-                        TypeAElements.AddVoices(el2.Attribute("OnClickSound").Value);
+                        obj.AddVoices(el2.Attribute("OnClickSound").Value);
                         objE.OnClickPicture = new CleverKid.MetaSprite(el2.Attribute("OnClickPicture").Value);
-                        TypeAElements.AddPictures(el2.Attribute("OnClickPicture").Value);
+                        obj.AddPictures(el2.Attribute("OnClickPicture").Value);
                         objE.OnClickAnimation = int.Parse(el2.Attribute("OnClickAnimation").Value);
 
-                        TypeAElements.Elements.Add(objE);
+                        obj.Elements.Add(objE);
                     }
-                    return TypeAElements;
+                    return obj;
                 }
             case CleverKid.QuestionType.TypeB:
                 {
@@ -140,23 +140,23 @@ public abstract class QuestionBase
                 }
             case CleverKid.QuestionType.TypeC:
                 {
-                    QuestionTypeC TypeCElements = new QuestionTypeC();
-                    TypeCElements.OriginalQID = el.Attribute("QID").Value;
+                    QuestionTypeC obj = new QuestionTypeC();
+                    obj.OriginalQID = el.Attribute("QID").Value;
 
-                    TypeCElements.Type = CleverKid.QuestionType.TypeC;
-                    TypeCElements.QuestionSound = new CleverKid.MetaVoice(el.Attribute("QSoundID").Value);
-                    TypeCElements.AddVoices(el.Attribute("QSoundID").Value);
-                    TypeCElements.TrueAnswer = new CleverKid.MetaVoice(el.Attribute("QTrueAnswerSoundID").Value);
-                    TypeCElements.AddVoices(el.Attribute("QTrueAnswerSoundID").Value);
-                    TypeCElements.WrongAnswer = new CleverKid.MetaVoice(el.Attribute("QWrongAnswerSoundID").Value);
-                    TypeCElements.AddVoices(el.Attribute("QWrongAnswerSoundID").Value);
+                    obj.Type = CleverKid.QuestionType.TypeC;
+                    obj.QuestionSound = new CleverKid.MetaVoice(el.Attribute("QSoundID").Value);
+                    obj.AddVoices(el.Attribute("QSoundID").Value);
+                    obj.TrueAnswer = new CleverKid.MetaVoice(el.Attribute("QTrueAnswerSoundID").Value);
+                    obj.AddVoices(el.Attribute("QTrueAnswerSoundID").Value);
+                    obj.WrongAnswer = new CleverKid.MetaVoice(el.Attribute("QWrongAnswerSoundID").Value);
+                    obj.AddVoices(el.Attribute("QWrongAnswerSoundID").Value);
 
                     foreach (XElement el2 in el.Elements())
                     {
                         QuestionTypeC.TypeCElement objE = new QuestionTypeC.TypeCElement();
 
                         objE.Picture = new CleverKid.MetaSprite(el2.Attribute("PictureID").Value);
-                        TypeCElements.AddPictures(el2.Attribute("PictureID").Value);
+                        obj.AddPictures(el2.Attribute("PictureID").Value);
                         objE.Position = new Vector2(float.Parse(el2.Attribute("PositionX").Value, CultureInfo.InvariantCulture), float.Parse(el2.Attribute("PositionY").Value, CultureInfo.InvariantCulture));
                         objE.IsButton = bool.Parse(el2.Attribute("IsButton").Value);
                         objE.IsAnswer = bool.Parse(el2.Attribute("IsAnswer").Value);
@@ -164,15 +164,15 @@ public abstract class QuestionBase
                         // answers, so the attribute must always be present.
                         objE.AnswerIndex = int.Parse(el2.Attribute("AnswerIndex").Value);
                         objE.OnClickSound = new CleverKid.MetaVoice(el2.Attribute("OnClickSound").Value);
-                        TypeCElements.AddVoices(el2.Attribute("OnClickSound").Value);
+                        obj.AddVoices(el2.Attribute("OnClickSound").Value);
                         objE.OnClickPicture = new CleverKid.MetaSprite(el2.Attribute("OnClickPicture").Value);
-                        TypeCElements.AddPictures(el2.Attribute("OnClickPicture").Value);
+                        obj.AddPictures(el2.Attribute("OnClickPicture").Value);
                         objE.OnTrueClickAnimation = int.Parse(el2.Attribute("OnTrueClickAnimation").Value);
                         objE.OnWrongClickAnimation = int.Parse(el2.Attribute("OnWrongClickAnimation").Value);
 
-                        TypeCElements.Elements.Add(objE);
+                        obj.Elements.Add(objE);
                     }
-                    return TypeCElements;
+                    return obj;
                 }
 
             case CleverKid.QuestionType.TypeF:

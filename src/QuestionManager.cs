@@ -568,12 +568,12 @@ public class QuestionManager : MonoBehaviour
                 break;
         }
 
-        // Each voiced call starts its own CharacterManager. Overlapping calls each return to Idle
+        // Each voiced call starts its own ReturnToIdleAfterVoice. Overlapping calls each return to Idle
         // once the voice source goes silent.
         if (voice != null)
         {
             PlayVoice(voice);
-            StartCoroutine(CharacterManager());
+            StartCoroutine(ReturnToIdleAfterVoice());
         }
 
         if (sound != null)
@@ -585,7 +585,7 @@ public class QuestionManager : MonoBehaviour
     /// <summary>
     /// Waits for the voice to stop, then sends the character back to Idle.
     /// </summary>
-    private IEnumerator CharacterManager()
+    private IEnumerator ReturnToIdleAfterVoice()
     {
         while (VoicePlayer.isPlaying)
         {

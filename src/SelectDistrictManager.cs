@@ -222,11 +222,11 @@ public class SelectDistrictManager : MonoBehaviour
 
         // Each child of the map's "Districts" object must carry a DistrictHandler; the click
         // handler is subscribed once per scene load.
-        var temp = Maps[_zoneIndex].transform.Find("Districts").gameObject;
+        var districts = Maps[_zoneIndex].transform.Find("Districts").gameObject;
 
-        for (int i = 0; i < temp.transform.childCount; i++)
+        for (int i = 0; i < districts.transform.childCount; i++)
         {
-            var place = temp.transform.GetChild(i).gameObject.GetComponent<DistrictHandler>();
+            var place = districts.transform.GetChild(i).gameObject.GetComponent<DistrictHandler>();
             place.Initial();
             place.OnDistrictClicked += OnDistrictClicked;
             DistrictPlaceHolders.Add(place);
@@ -234,11 +234,7 @@ public class SelectDistrictManager : MonoBehaviour
 
         // Sorted by GetIndex so a list position matches a district ID, whatever order the children
         // have in the hierarchy.
-        DistrictPlaceHolders.Sort((x, y) => {
-            int thisX = x.GetIndex();
-            int thatY = y.GetIndex();
-            return thisX.CompareTo(thatY);
-        });
+        DistrictPlaceHolders.Sort((x, y) => x.GetIndex().CompareTo(y.GetIndex()));
     }
 
     void OnDistrictClicked()

@@ -44,10 +44,10 @@ public class SelectZoneManager : MonoBehaviour
         int index = pageSwiper.pIndex;
         Zones[index].GetComponent<Animator>().SetTrigger("Start");
     }
-    public void SetMusicToggle(bool musicEnable)
+    public void SetMusicToggle(bool muted)
     {
-        CleverKid.Shared.Music = !musicEnable;
-        musicAudioMixer.SetFloat("MusicVol", musicEnable ? -80 : 0);
+        CleverKid.Shared.Music = !muted;
+        musicAudioMixer.SetFloat("MusicVol", muted ? -80 : 0);
     }
     public void SaveGameSetting()
     {
@@ -84,12 +84,12 @@ public class SelectZoneManager : MonoBehaviour
         // The empty string and 0 are passed as fixed values; the child is registered under the
         // current account's number.
         yield return CleverKid.Shared.DataService.SignUp(childName, "", gender, 0, childBirthdate, number);
-        UserAccount d = CleverKid.Shared.DataService.GetSignUpResult;
+        UserAccount account = CleverKid.Shared.DataService.GetSignUpResult;
         // The current user is replaced only when sign-up gives an account with a positive UPID; on
         // failure only a log line is written.
-        if (d != null && d.UPID > 0)
+        if (account != null && account.UPID > 0)
         {
-            CleverKid.Shared.UserData = d;
+            CleverKid.Shared.UserData = account;
         }
         else
         {

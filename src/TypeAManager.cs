@@ -109,16 +109,16 @@ public class TypeAManager : MonoBehaviour
     /// </summary>
     private bool CheckFinalResult()
     {
-        int answereds = 0, useranswereds = 0;
+        int answerCount = 0, userAnswerCount = 0;
         for (int i = 0; i < elements.Count; i++)
         {
             if (elements[i].IsAnswer)
-                answereds++;
+                answerCount++;
             if (elements[i].IsUserClicked())
-                useranswereds++;
+                userAnswerCount++;
         }
 
-        if (useranswereds == answereds)
+        if (userAnswerCount == answerCount)
         {
             PlayTrueAnswerSound();
             return true;

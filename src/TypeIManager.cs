@@ -36,7 +36,7 @@ public class TypeIManager : MonoBehaviour  {
 		// question.Elements.
 		for(int i = 0 ; i < question.Elements.Count ; i++)
 		{
-			GameObject typeIElement = Instantiate(Resources.Load<GameObject>("QuestionTypes/TypeI/TypeIElementObject")) as GameObject;
+			GameObject typeIElement = Instantiate(Resources.Load<GameObject>("QuestionTypes/TypeI/TypeIElementObject"));
 			typeIElement.transform.SetParent(this.transform);
 			typeIElement.transform.name = "typeIElement";
 			elements.Add(typeIElement.GetComponent<TypeIElement>());

@@ -33,11 +33,11 @@ public class TypeLManager : MonoBehaviour  {
 		
 		for(int i = 0 ; i < question.Elements.Count ; i++)
 		{
-			GameObject typeAElement = Instantiate(Resources.Load("QuestionTypes/TypeL/TypeLElementObject")) as GameObject;
-			typeAElement.transform.SetParent(this.transform);
-			typeAElement.transform.name = "typeAElement";
-			elements.Add(typeAElement.GetComponent<TypeLElement>());
-			typeAElement.GetComponent<TypeLElement>().Initial(question.Elements[i]);
+			GameObject typeLElement = Instantiate(Resources.Load("QuestionTypes/TypeL/TypeLElementObject")) as GameObject;
+			typeLElement.transform.SetParent(this.transform);
+			typeLElement.transform.name = "typeAElement";
+			elements.Add(typeLElement.GetComponent<TypeLElement>());
+			typeLElement.GetComponent<TypeLElement>().Initial(question.Elements[i]);
 		}
 	}
 	

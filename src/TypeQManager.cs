@@ -96,19 +96,19 @@ public class TypeQManager : MonoBehaviour {
     
     bool CheckFinalResult()
     {
-        int orginalAnswer = 0;
+        int answerCount = 0;
         int userAnswerCount = 0;
         for (int k = 0; k < elements.Count; k++)
         {
             if (elements[k].IsAnswer)
-                orginalAnswer++;
+                answerCount++;
             if (elements[k].IsUserClicked())
                 userAnswerCount++;
         }
 
         // Only correct pictures are ever marked clicked, so equal counts mean all correct ones are
         // found. With no correct pictures the check never runs.
-        if (userAnswerCount == orginalAnswer)
+        if (userAnswerCount == answerCount)
         {
             return true;
         }

@@ -293,9 +293,9 @@ public class TypeRManager : MonoBehaviour
         // Maps the pointer to canvas space centred on the origin. For example, viewport x 0.75 on
         // a 1920-wide canvas gives 0.75*1920 - 960 = 480, and the manager's own local offset is
         // then subtracted.
-        Vector2 angle = Camera.main.ScreenToViewportPoint (Input.mousePosition);
-        pos = new Vector2(angle.x * GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta.x - GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta.x * 0.5f,
-                angle.y * GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta.y - GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta.y * 0.5f);
+        Vector2 viewportPosition = Camera.main.ScreenToViewportPoint (Input.mousePosition);
+        pos = new Vector2(viewportPosition.x * GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta.x - GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta.x * 0.5f,
+                viewportPosition.y * GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta.y - GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta.y * 0.5f);
 
         pos -= (Vector2)GetComponent<RectTransform>().localPosition;
         if (line.Points.Count > 0)

@@ -222,8 +222,7 @@ public static class WebDataService
                 if (response.IsSuccessStatusCode)
                 {
                     string jsonstring = response.Content.ReadAsStringAsync().Result;
-                    ChangedData data = JsonUtility.FromJson<ChangedData>(jsonstring);
-                    return data;
+                    return JsonUtility.FromJson<ChangedData>(jsonstring);
                 }
                 else
                 {
@@ -280,8 +279,7 @@ public static class WebDataService
                 if (response.IsSuccessStatusCode)
                 {
                     string jsonstring = response.Content.ReadAsStringAsync().Result;
-                    UserSubscribeInfo data = JsonUtility.FromJson<UserSubscribeInfo>(jsonstring);
-                    return data;
+                    return JsonUtility.FromJson<UserSubscribeInfo>(jsonstring);
                 }
                 else
                 {
@@ -314,8 +312,7 @@ public static class WebDataService
                     string jsonstring = response.Content.ReadAsStringAsync().Result;
                     if (jsonstring != "")
                     {
-                        DiscountCode code = JsonUtility.FromJson<DiscountCode>(jsonstring);
-                        return code;
+                        return JsonUtility.FromJson<DiscountCode>(jsonstring);
                     }
                     else
                     {
@@ -611,13 +608,13 @@ public static class WebDataService
     {
         try
         {
-            List<IAnswerChild> il = new List<IAnswerChild>();
+            List<IAnswerChild> answers = new List<IAnswerChild>();
             foreach (var q in qlogs)
             {
                 q.ChoiceName = q.ChoiceName == null ? "" : q.ChoiceName;
-                il.Add(new IAnswerChild() { LogID = q.LogID, QID=q.QID,TryNumber = q.Tries, AnsTiming = System.TimeSpan.FromMinutes(q.TimeToAnswer).ToString(), KeepAlive = System.TimeSpan.FromMinutes(q.TimeToFirstInteract).ToString(), DateTime = q.Date.ToString("yyyy-MM-ddTHH:mm:ss"),FailNumber = q.Fails,OrginalQID = q.OrginalQID, WinNumber = q.FinishedSuccessfully,ClickedObject=q.ChoiceName});
+                answers.Add(new IAnswerChild() { LogID = q.LogID, QID=q.QID,TryNumber = q.Tries, AnsTiming = System.TimeSpan.FromMinutes(q.TimeToAnswer).ToString(), KeepAlive = System.TimeSpan.FromMinutes(q.TimeToFirstInteract).ToString(), DateTime = q.Date.ToString("yyyy-MM-ddTHH:mm:ss"),FailNumber = q.Fails,OrginalQID = q.OrginalQID, WinNumber = q.FinishedSuccessfully,ClickedObject=q.ChoiceName});
             }
-            Ans ans = new Ans() { LIAnswer = il, UCID = uCID, UPID = uPID };
+            Ans ans = new Ans() { LIAnswer = answers, UCID = uCID, UPID = uPID };
             var httpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(serverAddress + "/CleverKidAnswer/Answer/SyncAnswer"));
             httpWebRequest.Accept = "application/json";
             httpWebRequest.ContentType = "application/json";
@@ -630,8 +627,7 @@ public static class WebDataService
             using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
             {
                 var result = streamReader.ReadToEnd();
-                ResAns al = JsonUtility.FromJson<ResAns>(result);
-                return al;
+                return JsonUtility.FromJson<ResAns>(result);
             }
         }
         catch (Exception ex)

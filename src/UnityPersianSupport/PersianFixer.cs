@@ -242,8 +242,8 @@ namespace UnityPersianSupport
                 }
             }
 
-            List<string> hashtaging = new List<string>();
-            string numbers = "";
+            List<string> runs = new List<string>();
+            string run = "";
             int counter = 0;
 
 
@@ -262,32 +262,32 @@ namespace UnityPersianSupport
                 // and later spliced back in place of a single marker.
                 if (toReturnCharUnicode <= 126 && toReturnCharUnicode >= 32 || toReturnCharUnicode <= 1641 && toReturnCharUnicode >= 1632)
                 {
-                    if (string.IsNullOrEmpty(numbers))
+                    if (string.IsNullOrEmpty(run))
                     {
                         // The first character of a new run emits one '¿' placeholder and bumps
-                        // counter. The run's text collects in numbers and is pushed to hashtaging
+                        // counter. The run's text collects in run and is pushed to runs
                         // when the run ends. A literal '¿' in the input would later be taken as a
                         // placeholder.
                         characters.Add('¿');
                         counter++;
                     }
-                    numbers += toReturnChar;
+                    run += toReturnChar;
                 }
                 else
                 {
-                    if (!(string.IsNullOrEmpty(numbers)))
+                    if (!(string.IsNullOrEmpty(run)))
                     {
-                        hashtaging.Add(numbers);
+                        runs.Add(run);
                     }
-                    numbers = "";
+                    run = "";
                     characters.Add(toReturnChar);
                 }
             }
 
 
-            if (!string.IsNullOrEmpty(numbers))
+            if (!string.IsNullOrEmpty(run))
             {
-                hashtaging.Add(numbers);
+                runs.Add(run);
             }
 
 
@@ -303,8 +303,8 @@ namespace UnityPersianSupport
             }
 
 
-            // Placeholders are filled in left to right, and hashtaging holds runs in that same
-            // order, so the first '¿' found always takes hashtaging[0]. Each run was gathered
+            // Placeholders are filled in left to right, and runs holds the runs in that same
+            // order, so the first '¿' found always takes runs[0]. Each run was gathered
             // while walking backwards, so it is reversed again here. For example, input "12" is
             // gathered as "٢١" and restored to "١٢".
             for (int i = 0; i < counter; i++)
@@ -314,8 +314,8 @@ namespace UnityPersianSupport
                     if (finalString[idx] == '¿')
                     {
                         string s = "";
-                        string num = hashtaging[0];
-                        hashtaging.RemoveAt(0);
+                        string num = runs[0];
+                        runs.RemoveAt(0);
                         for (int j = 0; j < num.Length; j++)
                         {
                             s += num[num.Length - 1 - j];
