@@ -107,14 +107,14 @@ namespace Player
             ui.SignupBttn = Player.Build.Button("SignUp", form, 0, -350, 300, 120, "ثبت نام");
 
             // Activation code with its resend countdown.
-            var code = ui.ActivationPage.transform;
-            ui.TimerText = Player.Build.Label("TimerText", code, 0, 250, 300, 100, "", false);
+            var activation = ui.ActivationPage.transform;
+            ui.TimerText = Player.Build.Label("TimerText", activation, 0, 250, 300, 100, "", false);
             // The number the code was sent to, as the phone page shows it.
-            Player.Build.Label("PhoneNumber", code, 0, 380, 600, 100, "", false).gameObject.AddComponent<TextEqual>().targetText = ui.TellInput.GetComponent<CustomKeyboard>().inputFieldText;
-            ui.ActivationCodeInput = KeyField("ActivationCodeInput", code, 0, -150, 600, 50);
-            ui.ActivationNextBttn = Player.Build.Button("Next", code, 0, -350, 300, 120, "تایید");
-            ui.ResendActiveCodeBttn = psm.ResendButton = Player.Build.Button("Resend", code, -450, -350, 300, 120, "ارسال مجدد");
-            ui.ChangePhoneNumBttn = Player.Build.Button("ChangePhoneNumber", code, 450, -350, 300, 120, "تغییر شماره");
+            Player.Build.Label("PhoneNumber", activation, 0, 380, 600, 100, "", false).gameObject.AddComponent<TextEqual>().targetText = ui.TellInput.GetComponent<CustomKeyboard>().inputFieldText;
+            ui.ActivationCodeInput = KeyField("ActivationCodeInput", activation, 0, -150, 600, 50);
+            ui.ActivationNextBttn = Player.Build.Button("Next", activation, 0, -350, 300, 120, "تایید");
+            ui.ResendActiveCodeBttn = psm.ResendButton = Player.Build.Button("Resend", activation, -450, -350, 300, 120, "ارسال مجدد");
+            ui.ChangePhoneNumBttn = Player.Build.Button("ChangePhoneNumber", activation, 450, -350, 300, 120, "تغییر شماره");
 
             var change = ui.ChangePhoneNumberDialog.transform;
             Player.Build.Label("Message", change, 0, 100, 1200, 200, "شماره تلفن را تغییر می دهید؟");

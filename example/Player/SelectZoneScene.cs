@@ -122,7 +122,7 @@ namespace Player
 
             var reportPage = Page("ReportPage", canvas);
             var reportWeb = Player.Build.Button("ReportWebPageBttn", reportPage.transform, -200, 0, 300, 120, "گزارش در وب");
-            var reportForm = Player.Build.Button("ReportRequestBttn", reportPage.transform, 200, 0, 300, 120, "درخواست گزارش");
+            var reportRequest = Player.Build.Button("ReportRequestBttn", reportPage.transform, 200, 0, 300, 120, "درخواست گزارش");
             var reportBack = Player.Build.Button("ReportBackBttn", reportPage.transform, 860, 440, 160, 160);
 
             var exitPage = Page("ExitConfirmationPage", canvas);
@@ -209,7 +209,7 @@ namespace Player
                 Player.Build.Button("Lable", zones[i].transform, 0, -330, 500, 120).Calls(manager, "OnClick", i);
             }
 
-            ReportForm(canvasGo, reportForm);
+            ReportForm(canvasGo, reportRequest);
         }
 
         /// <summary>The parents' report form, a canvas of its own that the report page's button opens in place of the zone canvas.</summary>

@@ -87,21 +87,21 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, int> s_Ints;
-        static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
         static Dictionary<string, int> Ints
         {
             get
             {
                 if (s_Ints == null)
-                    s_Ints = System.IO.File.Exists(File) ? JsonConvert.DeserializeObject<Dictionary<string, int>>(System.IO.File.ReadAllText(File)) : new Dictionary<string, int>();
+                    s_Ints = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(FilePath)) : new Dictionary<string, int>();
                 return s_Ints;
             }
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Ints.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { Ints[key] = value; Save(); }
-        public static void Save() => System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(Ints));
+        public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Ints));
         internal static void Reload() => s_Ints = null;
     }
 

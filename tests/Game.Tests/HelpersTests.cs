@@ -14,7 +14,7 @@ public class HelpersTests
         var label = new GameObject("Label", typeof(RectTransform)).AddComponent<Text>();
         label.text = text;
         label.gameObject.AddComponent<PersianTextFixer>();
-        Engine.Step(1 / 60f);
+        Engine.Step(Player.Host.FrameTime);
         return label.text;
     }
 

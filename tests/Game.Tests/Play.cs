@@ -42,8 +42,7 @@ sealed class Play
     {
         try
         {
-            var go = Player.Host.Find(path);
-            return go.activeInHierarchy && Host.Show(path).Split('\n')[0].Contains(text);
+            return Player.Host.Find(path).activeInHierarchy && Host.Show(path).Split('\n')[0].Contains(text);
         }
         catch (ArgumentException) { return false; }
     }

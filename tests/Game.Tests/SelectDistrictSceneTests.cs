@@ -11,8 +11,6 @@ public class SelectDistrictSceneTests
     static string Place(int did) => "Canvas/ScrollView/Content/Map0/Districts/PlaceHolder (" + did + ")";
     const string Holder = "Canvas/ScrollView/Content/ZeydHolder";
 
-    static int Count(Play p, string line) => p.Printed.Split('\n').Count(l => l.Contains(line));
-
     const string ZoneImage = "Canvas/SelectZonePage/PageSwiper/Zone0/Image";
 
     /// <summary>A signed-in start: the Splash updates the questions and opens SelectZone.</summary>
@@ -71,10 +69,10 @@ public class SelectDistrictSceneTests
         Assert.False(p.Sees("Canvas/ZeydTimeline"));
 
         // A drag that starts on a district scrolls the map, and the camera with it; a tap then still opens it.
-        var camera = Player.Host.Find("Main Camera").transform.position.x;
+        var cameraX = Player.Host.Find("Main Camera").transform.position.x;
         foreach (var c in new[] { "press 960 590", "move 660 590", "release" }) p.Do(c);
         Assert.True(p.Sees(Place(1), "(660,590 "));
-        Assert.Equal(camera - 300, Player.Host.Find("Main Camera").transform.position.x);
+        Assert.Equal(cameraX - 300, Player.Host.Find("Main Camera").transform.position.x);
         Assert.Equal("", p.Do("click " + Place(1)));
         p.Until(() => p.Scene == "ShowQuestion");
     }

@@ -16,8 +16,6 @@ public class SelectZoneSceneTests
         return p;
     }
 
-    static bool Left(Play p, string scene) => p.Scene == scene;
-
     /// <summary>Opens the parent question and answers it as a parent would, one sum after another.</summary>
     static void OpenSettings(Play p)
     {
@@ -43,7 +41,7 @@ public class SelectZoneSceneTests
         Assert.True(p.Sees(Zones + "Zone2/Image", "disabled"));
         Assert.True(p.Sees("TutorialTimeline", "playing"));
         p.Do("click " + Zones + "Zone0/Image");
-        p.Until(() => Left(p, "SelectDistrict"));
+        p.Until(() => p.Scene == "SelectDistrict");
         Assert.Equal(0, Shared.SelectedZoneID);
         Assert.False(LocalDataService.GetUser()[0].FirstTime);
     }
@@ -97,7 +95,7 @@ public class SelectZoneSceneTests
         p.Do("click " + Settings + "/AccountBttn");
         p.Do("click Canvas/AccountPage/AccountLogOutBttn");
         p.Do("click Canvas/LogoutConfirmPage/LogOutBttn");
-        p.Until(() => Left(p, "ParentScene"));
+        p.Until(() => p.Scene == "ParentScene");
         Assert.DoesNotContain(LocalDataService.GetUser(), u => u.UCID > 0);
         Assert.Equal(-1, Shared.UserData.UCID);
     }
