@@ -343,6 +343,7 @@ public class ParentSceneManager : MonoBehaviour
         else
         {
             //Invalid Code
+            InvalidActivationCodeDialog.transform.Find("Text").GetComponent<Text>().text = PersianFixer.FixText("کد وارد شده صحیح نمی باشد", false);
             InvalidActivationCodeDialog.SetTrigger("Start");
         }
     }

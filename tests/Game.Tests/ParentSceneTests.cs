@@ -133,15 +133,19 @@ public class ParentSceneTests
     {
         var p = AtTellPage();
         SignIn(p, Known, "ActivationPage");
-        p.Do("type Canvas/ActivationPage/ActivationCodeInput 1234");
         p.Do("click Canvas/ActivationPage/Next");
-        Assert.True(p.Sees("Canvas/InvalidActivationCodeDialog", "Start!"));
+        Assert.True(p.Sees("Canvas/InvalidActivationCodeDialog/Text", Fixed("لطفا کد ارسال شده را وارد نمایید")));
         p.Until(() => !p.Sees("Canvas/InvalidActivationCodeDialog", "Start!"));
         var code = Bank.Server.LastCode(Known);
         p.Do("type Canvas/ActivationPage/ActivationCodeInput " + (code == "11111" ? "22222" : "11111"));
         p.Do("click Canvas/ActivationPage/Next");
         p.Until(() => p.Sees("Canvas/InvalidActivationCodeDialog", "Start!"));
+        Assert.True(p.Sees("Canvas/InvalidActivationCodeDialog/Text", Fixed("کد وارد شده صحیح نمی باشد")));
         Assert.DoesNotContain(LocalDataService.GetUser(), u => u.TellNumber == Known);
+        p.Until(() => !p.Sees("Canvas/InvalidActivationCodeDialog", "Start!"));
+        p.Do("type Canvas/ActivationPage/ActivationCodeInput 1234");
+        p.Do("click Canvas/ActivationPage/Next");
+        Assert.True(p.Sees("Canvas/InvalidActivationCodeDialog", "Start!"));
         p.Do("type Canvas/ActivationPage/ActivationCodeInput " + code);
         p.Do("click Canvas/ActivationPage/Next");
         p.Until(() => p.Sees("Canvas/LoginPopup"));
